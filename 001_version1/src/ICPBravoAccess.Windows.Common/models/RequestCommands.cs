@@ -1,0 +1,15 @@
+namespace ICPBravoAccess.Windows.Common.models
+{
+    public enum RequestCommands
+    {
+        certificate,
+        certificates,
+        sign,
+        remove,
+        check,
+        tryExport,
+        authorize,
+        decrypt,
+        encrypt
+    }
+}

@@ -1,0 +1,9 @@
+namespace ICPBravoAccess.Windows.Common.models
+{
+    public enum ResponseCode
+    {
+        Error,
+        Success,
+        Unknown
+    }
+}

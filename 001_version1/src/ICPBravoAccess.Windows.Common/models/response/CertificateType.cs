@@ -1,0 +1,8 @@
+namespace ICPBravoAccess.Windows.Common.models.response
+{
+    public enum CertificateType
+    {
+        Unknown,
+        ICPBrasil
+    }
+}

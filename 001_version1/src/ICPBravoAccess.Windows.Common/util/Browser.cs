@@ -1,0 +1,10 @@
+namespace ICPBravoAccess.Windows.Common.util
+{
+    public enum Browser
+    {
+        Default,
+        IE,
+        Chrome,
+        Firefox
+    }
+}

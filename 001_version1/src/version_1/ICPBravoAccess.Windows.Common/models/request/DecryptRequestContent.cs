@@ -1,0 +1,47 @@
+using System.Security.Cryptography;
+using Pelranex.ICPBravo.util.validation;
+
+namespace ICPBravoAccess.Windows.Common.models.request
+{
+  public class DecryptRequestContent : RequestContent
+  {
+    /// <summary>
+    /// Thumbprint do certificado com o qual será feita a criptografia.
+    /// </summary>
+    public string thumbprint { get; set; }
+
+    /// <summary>
+    /// Dados para decriptar em Base 64.
+    /// </summary>
+    public string toDecrypt { set; get; }
+
+    /// <summary>
+    /// True caso queira utilizar o padrão OAEP.
+    /// </summary>
+    public bool oaep { get; set; }
+
+    #region Methods
+
+    public override BravoValidationReport ValidateRequestContent()
+    {
+      BravoValidationReport report = new BravoValidationReport();
+
+      if (string.IsNullOrEmpty(thumbprint))
+      {
+        BravoValidationItem item = new BravoValidationItem();
+        item.Message = "Thumbprint";
+        report.AddError(item);
+      }
+
+      if (string.IsNullOrEmpty(toDecrypt))
+      {
+        BravoValidationItem item = new BravoValidationItem();
+        item.Message = "EncryptedData";
+        report.AddError(item);
+      }
+
+      return report;
+    }
+    #endregion
+  }
+}

@@ -1,0 +1,119 @@
+using System.Collections.Generic;
+using Pelranex.ICPBravo.ades.cades.attributes;
+using Pelranex.ICPBravo.util;
+using Pelranex.ICPBravo.cert.algorithms;
+using Pelranex.ICPBravo.cert;
+
+
+namespace Pelranex.ICPBravo.ades.cades.policy
+{
+	internal class CadesA
+	{
+		public CadesA()
+		{
+		}
+	}
+	
+	public class CadesBES: Policy
+	{
+		public override List<BravoOid> GetMustSigned()
+		{
+			List<BravoOid> validaOnList = new List<BravoOid>();
+			switch(this.Purpose)
+			{
+				case SignaturePurpose.ForSignature:
+					validaOnList.Add(BravoOidBase.ContentType);
+					validaOnList.Add(BravoOidBase.MessageDigest);
+					validaOnList.Add(BravoOidBase.SigningCertificateV2);
+					break;
+			}
+			return validaOnList;
+		}
+		
+		public override List<BravoOid> GetOptionalSigned()
+		{
+			List<BravoOid> validaOnList = new List<BravoOid>();
+			switch(this.Purpose)
+			{
+				case SignaturePurpose.ForSignature:
+					validaOnList.Add(BravoOidBase.SigningTime);
+					validaOnList.Add(BravoOidBase.ContentHints);
+					validaOnList.Add(BravoOidBase.SignerLocation);
+					validaOnList.Add(BravoOidBase.SignerAttributes);
+					validaOnList.Add(BravoOidBase.ContentTimeStamp);
+					break;
+			}
+			return validaOnList;        
+		}
+        
+        
+        public override byte[] GenSignedAttributes(byte[] content, DigestManager algorithm, BravoCertificate certificate)
+		{
+			switch(this.Purpose)
+			{
+				case SignaturePurpose.ForSignature:
+					this.SignedAttributes.Add(new ContentType());
+					this.SignedAttributes.Add(new MessageDigestAttribute(algorithm.ComputeHash(content)));
+					this.SignedAttributes.Add(new SigningCertificateV2Attribute(certificate));
+					break;
+			}
+			return this.GetEncodedSignedAttributes();
+		}
+	}
+	
+	internal class CadesC
+	{
+		public CadesC()
+		{
+		}
+	}
+	
+	internal class CadesEPES
+	{
+		
+		public CadesEPES()
+		{
+		}
+	}
+	
+	internal class CadesLongType1
+	{
+		public CadesLongType1()
+		{
+		}
+	}
+	
+	internal class CadesLongType2
+	{
+		public CadesLongType2()
+		{
+		}
+	}
+	
+	internal class CadesT
+	{
+		public CadesT()
+		{
+		}
+	}
+	
+	internal class CadesXLong
+	{
+		public CadesXLong()
+		{
+		}
+	}
+	
+	internal class CadesXType1
+	{
+		public CadesXType1()
+		{
+		}
+	}
+	internal class CadesXType2
+	{
+		public CadesXType2()
+		{
+		}
+	}
+}

@@ -1,0 +1,35 @@
+using Org.BouncyCastle.Asn1;
+using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.X509;
+using Pelranex.ICPBravo.cert.structure;
+using System.Collections.Generic;
+
+namespace Pelranex.ICPBravo.cert.extensions
+{
+    public class BravoAuthorityInfoAccess : BravoX509Extension
+    {  
+        private readonly IList<BravoAccessDescription> _bravoAccessDescription = new List<BravoAccessDescription>();
+
+        public IList<BravoAccessDescription> AccessDescription { get { return _bravoAccessDescription; } }
+
+        public static BravoAuthorityInfoAccess GetInstance(X509Extension extension, DerObjectIdentifier extnId)
+        {
+            BravoAuthorityInfoAccess bravoX509Extension = new BravoAuthorityInfoAccess(extension, extnId);
+
+            var Aia = (Asn1Sequence)bravoX509Extension.GetExtensionValue();
+
+            foreach (var ad  in Aia)
+            {
+                if (ad is Asn1Sequence)
+                {
+                    bravoX509Extension._bravoAccessDescription.Add(BravoAccessDescription.GetInstance((Asn1Object)ad));
+                }
+            }
+
+
+            return bravoX509Extension;
+        }
+
+        private BravoAuthorityInfoAccess(X509Extension extension, DerObjectIdentifier extnId) : base(extension, extnId) { }
+    }
+}

@@ -1,0 +1,53 @@
+using System.Text;
+using Org.BouncyCastle.Asn1;
+using Org.BouncyCastle.Asn1.Pkcs;
+using Pelranex.ICPBravo.src.pkcs.pkcs12.decoder;   // Os tipos Decoder ainda est?o nessa Bravo.
+
+
+
+namespace Pelranex.ICPBravo.pkcs.pkcs12.dataTypes
+{
+    public class NonePrivacyMode : PrivacyModes
+    {
+        Asn1Sequence sequence;
+        public NonePrivacyMode(Asn1Sequence seq,string encryptionPassword = null)
+        {
+            sequence = seq;
+
+            GetSafeContents(encryptionPassword);
+
+            privacyMode = PrivacyMode.None;
+        }
+
+
+
+
+        public static NonePrivacyMode GetInstance(ContentInfo contentInfo, string encryptionPassword = null)
+        {
+            return new NonePrivacyMode(Asn1Sequence
+                                      .GetInstance(Asn1OctetString
+                                      .GetInstance(contentInfo.Content).GetOctets()), encryptionPassword);
+        }
+
+
+
+
+
+
+        public override BravoSafeContents GetSafeContents(string encryptionPassword = null, byte[] encryptionPublicKey = null)
+        {
+            if (SafeContents == null)
+            {
+                if (encryptionPassword == null)
+                {
+                    return null;
+                }
+
+                 SafeContents = BravoSafeContents.GetInstance(sequence);
+            }
+
+            return SafeContents;
+        }
+
+    }
+}

@@ -105,11 +105,11 @@ namespace Pelranex.ICPBravo.cert.structure{
     }
 
     public GeneralNames GetStructure(){
-      DerSequence sequence = new DerSequence();
+      Asn1EncodableVector sequence = new Asn1EncodableVector();
       foreach (BravoGeneralName generalName in _bravoGeneralNames){
-        sequence.AddObject(generalName.GetStructure);
+        sequence.Add(generalName.GetStructure);
       }
-      return GeneralNames.GetInstance(sequence);
+      return GeneralNames.GetInstance(new DerSequence(sequence));
     }
   }
 }

@@ -10,11 +10,11 @@ namespace Pelranex.ICPBravo.cert.structure{
     private Asn1Object _decodedQualifier;
 
     public DerObjectIdentifier PolicyQualifierId{
-      get { return _policyQualifierInfo.policyQualifierId; }
+      get { return _policyQualifierInfo.PolicyQualifierId; }
     }
 
     public BravoOid BravoPolicyQualifierId{
-      get { return BravoOidBase.GetBravoOid(_policyQualifierInfo.policyQualifierId); }
+      get { return BravoOidBase.GetBravoOid(_policyQualifierInfo.PolicyQualifierId); }
     }
 
     public Asn1Object Qualifier{
@@ -24,9 +24,9 @@ namespace Pelranex.ICPBravo.cert.structure{
     private Asn1Object DecodeQualifier(){
       switch (PolicyQualifierId.Id){
         case "1.3.6.1.5.5.7.2.1":
-          return DerIA5String.GetInstance(_policyQualifierInfo.qualifier);
+          return DerIA5String.GetInstance(_policyQualifierInfo.Qualifier);
         case "1.3.6.1.5.5.7.2.2":
-          return UserNotice.GetInstance(_policyQualifierInfo.qualifier).ToAsn1Object();
+          return UserNotice.GetInstance(_policyQualifierInfo.Qualifier).ToAsn1Object();
         default:
           return null;
       }

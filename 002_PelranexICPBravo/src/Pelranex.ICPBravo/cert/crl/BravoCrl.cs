@@ -61,7 +61,7 @@ namespace Pelranex.ICPBravo.cert.crl
         {
             var bravoCrl = new BravoCrl {_crlStruct = certificateList, _crlEntry = certificateList.GetRevokedCertificates()};
 
-            var extensionManager = BravoExtensionManager.GetInstance(certificateList.TbsCertList.crlExtensions);
+            var extensionManager = BravoExtensionManager.GetInstance(certificateList.TbsCertList.Extensions);
             bravoCrl._bravoAuthorityKeyIdentifier = extensionManager.GetAuthorityKeyIdentifier();
             bravoCrl._bravoCrlNumber = extensionManager.GetCrlNumber();
 

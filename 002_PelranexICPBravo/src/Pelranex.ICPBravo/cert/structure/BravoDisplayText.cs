@@ -1,3 +1,4 @@
+using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.X509;
 
 namespace Pelranex.ICPBravo.cert.structure
@@ -26,7 +27,9 @@ namespace Pelranex.ICPBravo.cert.structure
         {
             get
             {
-                return _displayText.contentType;
+                Asn1Object text = _displayText.ToAsn1Object();
+                return text is DerIA5String ? DisplayText.ContentTypeIA5String : text is DerBmpString ? DisplayText.ContentTypeBmpString
+                    : text is DerUtf8String ? DisplayText.ContentTypeUtf8String : DisplayText.ContentTypeVisibleString;
             }
         }
 

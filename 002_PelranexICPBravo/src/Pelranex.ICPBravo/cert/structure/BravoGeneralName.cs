@@ -52,7 +52,7 @@ namespace Pelranex.ICPBravo.cert.structure
             switch (this.Tag)
             {
                 case GeneralName.OtherName:
-                    DecodedName = OtherName.GetInstance(_generalName.Name.ToAsn1Object());
+                    DecodedName = OtherName.GetInstance(_generalName.Name.ToAsn1Object()).ToAsn1Object();
                     break;
                 case GeneralName.Rfc822Name:
                     DecodedName = DerIA5String.GetInstance(_generalName.Name.ToAsn1Object());

@@ -52,9 +52,9 @@ namespace Pelranex.ICPBravo.cert.structure
             };
 
 
-            bravoNoticeReference.Organization = BravoDisplayText.GetInstance(noticeReference.organization);
+            bravoNoticeReference.Organization = BravoDisplayText.GetInstance(noticeReference.Organization);
 
-            IEnumerator iter = noticeReference.noticeNumbers.GetEnumerator();
+            IEnumerator iter = noticeReference.GetNoticeNumbers().GetEnumerator();
             while (iter.MoveNext())
             {
                 bravoNoticeReference.NoticeNumbers.Add(DerInteger.GetInstance(iter.Current));

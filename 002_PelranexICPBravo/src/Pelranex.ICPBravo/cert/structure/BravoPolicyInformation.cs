@@ -68,13 +68,13 @@ namespace Pelranex.ICPBravo.cert.structure
 
         public BravoPolicyInformation(BravoOid oid, List<BravoPolicyQualifierInfo> policyQualifierInfoList)
         {
-            DerSequence seq = new DerSequence();
+            Asn1EncodableVector seq = new Asn1EncodableVector();
             foreach (var a in policyQualifierInfoList)
             {
-                seq.AddObject(a.GetStructure);
+                seq.Add(a.GetStructure);
             }
 
-            _policyInformation = new PolicyInformation(oid.Oid, seq);
+            _policyInformation = new PolicyInformation(oid.Oid, new DerSequence(seq));
             this._policyQualifierInfos = policyQualifierInfoList;
         }
 

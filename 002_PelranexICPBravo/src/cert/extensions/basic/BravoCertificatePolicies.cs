@@ -44,14 +44,14 @@ namespace Pelranex.ICPBravo.cert.extensions
         public Asn1Sequence EncodedExtension()
         {
 
-            DerSequence derSequence = new DerSequence();
+            Asn1EncodableVector derSequence = new Asn1EncodableVector();
 
             foreach (BravoPolicyInformation policyInformation in _policyInformations)
             {
-                derSequence.AddObject(policyInformation.GetStructure);
+                derSequence.Add(policyInformation.GetStructure);
             }
 
-            return derSequence;
+            return new DerSequence(derSequence);
         }
         #endregion
     }

@@ -34,16 +34,16 @@ namespace Pelranex.ICPBravo.cert.extensions
 
         public BravoCrlDistributionPoints( List<BravoDistributionPoint> bravoDistributionPoints)
         {
-            DerSequence derSequence = new DerSequence();
+            Asn1EncodableVector derSequence = new Asn1EncodableVector();
             foreach (BravoDistributionPoint distributionPoint in bravoDistributionPoints)
             {
                 _distributionPoints.Add(distributionPoint);
 
-                derSequence.AddObject(distributionPoint.GetStructure);
+                derSequence.Add(distributionPoint.GetStructure);
 
             }
 
-            _crlDistPoint = CrlDistPoint.GetInstance(derSequence);
+            _crlDistPoint = CrlDistPoint.GetInstance(new DerSequence(derSequence));
         }
 
         public CrlDistPoint EncodedExtension

@@ -11,12 +11,12 @@ namespace Pelranex.ICPBravo.cert.extensions
 
         public bool IsCritical
         {
-            get { return _extension.critical; }
+            get { return _extension.IsCritical; }
         }
 
         public byte[] Value
         {
-            get { return _extension.value.GetOctets(); }
+            get { return _extension.Value.GetOctets(); }
         }
 
         public DerObjectIdentifier ExtnId { get; set; }

@@ -3,7 +3,7 @@ using Org.BouncyCastle.Asn1;
 
 namespace Pelranex.ICPBravo.cert.structure.asn1
 {
-    public class OtherName : Asn1Object
+    public class OtherName : Asn1Encodable
     {
         private DerObjectIdentifier _typeId { get; set; }
         private Asn1Object _value { get; set; }
@@ -113,13 +113,13 @@ namespace Pelranex.ICPBravo.cert.structure.asn1
             _value = new DerTaggedObject(0, value);
         }
 
-        internal override void Encode(DerOutputStream derOut)
+        public override Asn1Object ToAsn1Object()
         {
             Asn1Object taggedValue = _value is Asn1TaggedObject ? _value : new DerTaggedObject(0, _value);
-            derOut.WriteObject(new DerSequence(_typeId, taggedValue));
+            return new DerSequence(_typeId, taggedValue);
         }
 
-        protected override bool Asn1Equals(Asn1Object asn1Object)
+        protected bool Asn1Equals(Asn1Encodable asn1Object)
         {
             OtherName other = asn1Object as OtherName;
 
@@ -131,7 +131,7 @@ namespace Pelranex.ICPBravo.cert.structure.asn1
             return Equals(_typeId, other._typeId) && Equals(_value, other._value);
         }
 
-        protected override int Asn1GetHashCode()
+        protected int Asn1GetHashCode()
         {
             int hash = _typeId == null ? 0 : _typeId.GetHashCode();
 

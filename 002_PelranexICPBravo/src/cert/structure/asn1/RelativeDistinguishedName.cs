@@ -9,7 +9,7 @@ using System.Text;
 namespace Pelranex.ICPBravo.cert.structure.asn1
 {
 
-  public class RelativeDistinguishedName : Asn1Object
+  public class RelativeDistinguishedName : Asn1Encodable
   {
     private static readonly IList<BravoOid> DefaultOrder = new List<BravoOid>();
 
@@ -198,18 +198,16 @@ namespace Pelranex.ICPBravo.cert.structure.asn1
       return GetAndParseRDNAttr(BravoOidBase.StateOrProvinceName);
     }
 
-    internal override void Encode(DerOutputStream derOut){
-      foreach (var attr in _atributeAndTypeValues){
-        derOut.WriteObject(attr);
-      }
+    public override Asn1Object ToAsn1Object(){
+      return new DerSequence(_atributeAndTypeValues.ToArray());
     }
 
-    protected override bool Asn1Equals(Asn1Object asn1Object){
+    protected bool Asn1Equals(Asn1Encodable asn1Object){
       var other = asn1Object as RelativeDistinguishedName;
       return other != null && _atributeAndTypeValues.SequenceEqual(other._atributeAndTypeValues);
     }
 
-    protected override int Asn1GetHashCode(){
+    protected int Asn1GetHashCode(){
       int hash = 0;
       foreach (var attr in _atributeAndTypeValues){
         hash ^= attr.GetHashCode();

@@ -207,6 +207,13 @@ namespace Pelranex.ICPBravo.cert
         {
         }
 
+        /// <summary>
+        /// Valida as regras do tipo de certificado; as especializações lançam exceção quando não se aplicam.
+        /// </summary>
+        protected virtual void validateCertificateType()
+        {
+        }
+
         public T TryParse<T>() where T : BravoCertificate
         {
             return (T)typeof(T).GetConstructor(new Type[] { typeof(BravoCertificate) }).Invoke(new object[] { this });

@@ -1,0 +1,33 @@
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Security;
+
+namespace Pelranex.ICPBravo.security
+{
+    /// <summary>
+    /// Obtém e converte chaves privadas.
+    /// </summary>
+    public class BravoPrivateKeyFactory
+    {
+        /// <summary>
+        /// A chave privada do certificado (RSACryptoServiceProvider), ou null.
+        /// </summary>
+        public object PrivateKey { get; private set; }
+
+        public static BravoPrivateKeyFactory GetInstance(X509Certificate2 certificate)
+        {
+            return new BravoPrivateKeyFactory { PrivateKey = certificate.HasPrivateKey ? certificate.PrivateKey : null };
+        }
+
+        public static RsaKeyParameters ToRsaKeyParameters(RSACryptoServiceProvider rsaCsp)
+        {
+            return DotNetUtilities.GetRsaPublicKey(rsaCsp);
+        }
+
+        public static RsaPrivateCrtKeyParameters ToRsaPrivateCrtKeyParameters(RSACryptoServiceProvider rsaCsp)
+        {
+            return (RsaPrivateCrtKeyParameters)DotNetUtilities.GetRsaKeyPair(rsaCsp).Private;
+        }
+    }
+}

@@ -107,6 +107,8 @@ namespace ICPBravoAccess.Windows.Common.core
             );
             }
 
+            response.IsExtension = isExtension;
+
             if (request.browser != Browser.Default)
             {
                 response.browser = request.browser;

@@ -133,7 +133,7 @@ namespace Pelranex.ICPBravo.src.cert.algorithms
             BravoValidationReport report = new BravoValidationReport();
 
             ISigner sig = SignerUtilities.GetSigner(signatureAlgorithm != null ?
-                signatureAlgorithm.Info : SignatureAlgorithm.Info);
+                SignatureAlgorithmParser(signatureAlgorithm).Info : SignatureAlgorithm.Info);
 
             if (HasPrivateKey())
             {

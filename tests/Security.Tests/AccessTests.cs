@@ -6,6 +6,8 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using ICPBravoAccess.Windows.Common.core;
 using ICPBravoAccess.Windows.Common.models;
+using ICPBravoAccess.Windows.Common.models.response;
+using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Org.BouncyCastle.Asn1;
@@ -63,7 +65,7 @@ namespace Security.Tests
         /// <summary>
         /// Instala o certificado e a chave (PFX do openssl); retorna o arquivo PEM da chave.
         /// </summary>
-        private static string Install(BravoCertificate certificate, AsymmetricKeyParameter key)
+        internal static string Install(BravoCertificate certificate, AsymmetricKeyParameter key)
         {
             string keyFile = TestSupport.PemKey(key);
             string pfx = TestSupport.TempFile("cert.pfx", null);
@@ -109,7 +111,10 @@ namespace Security.Tests
         {
             var certificates = (JArray)Content(Handle(RequestCommands.certificates, new { }))["certificates"];
 
-            Assert.Equal(4, certificates.Count);
+            var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+            store.Open(OpenFlags.ReadOnly);
+            Assert.Equal(store.Certificates.Count, certificates.Count);
+            store.Close();
             var icp = (JObject)certificates.Cast<JObject>().First(c => (string)c["thumbprint"] == _store.IcpBrasil.Thumbprint);
             Assert.Equal(1, (int)icp["certType"]);
             Assert.Equal("12345678901", (string)icp["cpf"]);
@@ -117,6 +122,147 @@ namespace Security.Tests
             Assert.Equal("FULANO DE TAL", (string)icp["respName"]);
             Assert.Equal("A1", (string)icp["mediaType"]);
             Assert.Equal(0, (int)certificates.Cast<JObject>().First(c => (string)c["thumbprint"] == _store.Plain.Thumbprint)["certType"]);
+        }
+
+        [Fact]
+        public void CertificateReturnsTheDerOfTheThumbprint()
+        {
+            Assert.Equal(Convert.ToBase64String(_store.Plain.Encoded), (string)Content(Handle(RequestCommands.certificate, new { thumbprint = _store.Plain.Thumbprint }))["certificate"]);
+
+            var unknown = Handle(RequestCommands.certificate, new { thumbprint = "00" });
+            Assert.Equal(ResponseCode.Error, unknown.statusCode);
+            Assert.Equal("Certificado não disponível.", unknown.statusMessage);
+        }
+
+        [Theory]
+        [InlineData("SHA256", "sha256")]
+        [InlineData("1.3.14.3.2.26", "sha1")]
+        [InlineData("", "sha256")]
+        public void SignProducesASignatureOpensslVerifies(string algorithm, string digest)
+        {
+            byte[] data = Encoding.UTF8.GetBytes("conteúdo a assinar");
+            var signature = Convert.FromBase64String((string)Content(Handle(RequestCommands.sign,
+                new { thumbprint = _store.IcpBrasil.Thumbprint, toSign = Convert.ToBase64String(data), signatureAlgorithm = algorithm }))["signature"]);
+
+            Assert.Contains("Verified OK", OpensslVerify(_store.IcpBrasil, digest, data, signature));
+        }
+
+        private static string OpensslVerify(BravoCertificate certificate, string digest, byte[] data, byte[] signature)
+        {
+            string publicKey = TestSupport.TempFile("pub.pem", Encoding.ASCII.GetBytes(Openssl("x509 -pubkey -noout -in " + TestSupport.PemCertificate(certificate))));
+            return Openssl("dgst -" + digest + " -verify " + publicKey + " -signature " + TestSupport.TempFile("sig.bin", signature) + " " + TestSupport.TempFile("data.bin", data));
+        }
+
+        [Fact]
+        public void SignRefusesWithoutKeyUsageKeyOrKnownAlgorithm()
+        {
+            string toSign = Convert.ToBase64String(new byte[] { 1, 2, 3 });
+            Assert.Equal("Certificado sem chave privada.", Handle(RequestCommands.sign, new { thumbprint = _store.NoKey.Thumbprint, toSign }).statusMessage);
+            Assert.Equal("Certificado sem suporte a assinatura.", Handle(RequestCommands.sign, new { thumbprint = _store.NoSignature.Thumbprint, toSign }).statusMessage);
+            Assert.Equal("invalid digest algorithm: MD5", Handle(RequestCommands.sign, new { thumbprint = _store.Plain.Thumbprint, toSign, signatureAlgorithm = "MD5" }).statusMessage);
+            Assert.StartsWith("Parâmetro não permitido. - ToSign", Handle(RequestCommands.sign, new { thumbprint = _store.Plain.Thumbprint, toSign = "não é base64" }).statusMessage);
+        }
+
+        [Theory]
+        [InlineData(false, "")]
+        [InlineData(true, " -pkeyopt rsa_padding_mode:oaep")]
+        public void DecryptReadsWhatOpensslEncryptsWithTheCertificate(bool oaep, string padding)
+        {
+            byte[] data = Encoding.UTF8.GetBytes("segredo");
+            string cipherFile = TestSupport.TempFile("enc.bin", null);
+            Openssl("pkeyutl -encrypt -certin -inkey " + TestSupport.PemCertificate(_store.Plain) + padding + " -in " + TestSupport.TempFile("data.bin", data) + " -out " + cipherFile);
+
+            var decrypted = Content(Handle(RequestCommands.decrypt, new { thumbprint = _store.Plain.Thumbprint, toDecrypt = Convert.ToBase64String(File.ReadAllBytes(cipherFile)), oaep }));
+
+            Assert.Equal(data, Convert.FromBase64String((string)decrypted["decryptedData"]));
+        }
+
+        [Theory]
+        [InlineData(false, "")]
+        [InlineData(true, " -pkeyopt rsa_padding_mode:oaep")]
+        public void EncryptGivesWhatOpensslDecryptsWithTheKey(bool oaep, string padding)
+        {
+            byte[] data = Encoding.UTF8.GetBytes("segredo");
+            var encrypted = Content(Handle(RequestCommands.encrypt, new { thumbprint = _store.Plain.Thumbprint, toEncrypt = Convert.ToBase64String(data), oaep }));
+
+            string plainFile = TestSupport.TempFile("plain.bin", null);
+            Openssl("pkeyutl -decrypt -inkey " + _store.PlainKeyFile + padding + " -in " + TestSupport.TempFile("enc.bin", Convert.FromBase64String((string)encrypted["encryptedData"])) + " -out " + plainFile);
+            Assert.Equal(data, File.ReadAllBytes(plainFile));
+        }
+
+        [Fact]
+        public void DecryptRefusesACertificateWithoutKey()
+        {
+            Assert.Equal("Certificado sem chave privada.", Handle(RequestCommands.decrypt, new { thumbprint = _store.NoKey.Thumbprint, toDecrypt = "AAAA" }).statusMessage);
+        }
+
+        [Fact]
+        public void TryExportGivesCertificateAndKeyOnlyWithAKey()
+        {
+            var exportable = (JObject)Content(Handle(RequestCommands.tryExport, new { thumbprint = _store.Plain.Thumbprint }))["exportable"];
+            Assert.Equal(Convert.ToBase64String(_store.Plain.Encoded), (string)exportable["certificate"]);
+            Assert.Contains("<D>", (string)exportable["key"]);
+
+            Assert.Equal("Certificado não exportável.", Handle(RequestCommands.tryExport, new { thumbprint = _store.NoKey.Thumbprint }).statusMessage);
+        }
+
+        [Fact]
+        public void RemoveTakesTheCertificateOutOfTheStore()
+        {
+            var keys = TestSupport.NewKeyPair();
+            var certificate = TestSupport.Issue("CN=Remover Teste, O=Teste, C=BR", keys);
+            StoreFixture.Install(certificate, keys.Private);
+
+            Assert.True((bool)Content(Handle(RequestCommands.remove, new { thumbprint = certificate.Thumbprint }))["removed"]);
+
+            var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+            store.Open(OpenFlags.ReadOnly);
+            Assert.Empty(store.Certificates.Find(X509FindType.FindByThumbprint, certificate.Thumbprint, false));
+            store.Close();
+        }
+
+        [Fact]
+        public void CheckReadsTheInstalledVersionFromTheRegistry()
+        {
+            Assert.Equal("Error ao identificar versão.", Check("Default", new { }).statusMessage);
+            try
+            {
+                Registry.CurrentUser.CreateSubKey(@"Software\Pelranex\ICPBravoAccess.Chrome").SetValue("Version", "1.2.0");
+                var chrome = Content(Check("Chrome", new { }));
+                Assert.Equal("1.2.0", (string)chrome["appVersion"]);
+                Assert.Equal((int)InstalationStatus.INSTALLED, (int)chrome["instalationStatus"]);
+
+                Registry.CurrentUser.CreateSubKey(@"Software\Pelranex\ICPBravoAccess.Extension").SetValue("Version", "2.0.1");
+                Assert.Equal("2.0.1", (string)Content(Check("Firefox", new { }))["appVersion"]);
+
+                Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Pelranex\ICPBravoAccess.IE").SetValue("Version", "3.1");
+                Assert.Equal((int)InstalationStatus.INSTALLED, (int)Content(Check("IE", new { ieMinSupportedVersion = "3.0" }))["instalationStatus"]);
+                Assert.Equal((int)InstalationStatus.NATIVE_OUTDATED, (int)Content(Check("IE", new { ieMinSupportedVersion = "3.2" }))["instalationStatus"]);
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(@"Software\Pelranex", false);
+                Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Pelranex", false);
+            }
+        }
+
+        private static ResponseModel Check(string browser, object content)
+        {
+            return Controller.Handle(JsonConvert.SerializeObject(new
+            {
+                requestId = "1", internalId = "2", command = "check", domain = "localhost", browser, content = JsonConvert.SerializeObject(content)
+            }));
+        }
+
+        [Fact]
+        public void SignHashSignsASha256HashOpensslVerifies()
+        {
+            byte[] data = Encoding.UTF8.GetBytes("documento");
+            byte[] hash = System.Security.Cryptography.SHA256.Create().ComputeHash(data);
+
+            byte[] signature = Api.Instance.SignHash(hash, _store.Plain.Thumbprint, "2.16.840.1.101.3.4.2.1");
+
+            Assert.Contains("Verified OK", OpensslVerify(_store.Plain, "sha256", data, signature));
         }
     }
 }

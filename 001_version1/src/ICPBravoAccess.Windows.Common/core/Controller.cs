@@ -66,8 +66,8 @@ namespace ICPBravoAccess.Windows.Common.core
             {
                 JToken token = JToken.Parse(input);
                 response = new ResponseModel(
-                    token["RequestId"].ToString(),
-                    token["InternalId"].ToString(),
+                    token["requestId"].ToString(),
+                    token["internalId"].ToString(),
                     null,
                     ResponseCode.Error,
                     Message.GetString("InvalidRequest")

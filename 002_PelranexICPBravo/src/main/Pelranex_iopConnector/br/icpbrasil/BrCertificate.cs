@@ -245,7 +245,7 @@ namespace Pelranex.ICPBravo.country.br.icpbrasil
                     break;
             }
 
-            if (expectedPolicyPrefix != null && (string.IsNullOrEmpty(certificatePolicieId) || !certificatePolicieId.StartsWith(expectedPolicyPrefix)))
+            if (expectedPolicyPrefix != null && (string.IsNullOrEmpty(certificatePolicieId) || !certificatePolicieId.StartsWith(expectedPolicyPrefix + ".")))
             {
                 vr.AddError(new BravoValidationItem(ReportType.Certificate, Operation.Invalid, "A politica do certificado {0} deveria ser definida com o id {1}", SubjectName, expectedPolicyPrefix + ".n"));
             }

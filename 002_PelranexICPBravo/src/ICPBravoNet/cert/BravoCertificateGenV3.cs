@@ -119,7 +119,7 @@ namespace Pelranex.ICPBravo.cert
         {
             set
             {
-                SetNotBefore(value.DateTime);
+                SetNotBefore(value.UtcDateTime);
             }
         }
 
@@ -132,7 +132,7 @@ namespace Pelranex.ICPBravo.cert
         {
             set
             {
-                SetNotAfter(value.DateTime);
+                SetNotAfter(value.UtcDateTime);
             }
         }
 

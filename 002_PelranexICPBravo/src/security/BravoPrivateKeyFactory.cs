@@ -1,6 +1,7 @@
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.Security;
 
 namespace Pelranex.ICPBravo.security
@@ -28,6 +29,14 @@ namespace Pelranex.ICPBravo.security
         public static RsaPrivateCrtKeyParameters ToRsaPrivateCrtKeyParameters(RSACryptoServiceProvider rsaCsp)
         {
             return (RsaPrivateCrtKeyParameters)DotNetUtilities.GetRsaKeyPair(rsaCsp).Private;
+        }
+
+        /// <summary>
+        /// Serializa a chave privada RSA em PKCS#8 (PrivateKeyInfo, DER).
+        /// </summary>
+        public byte[] SerializePrivateKey(RSACryptoServiceProvider rsaCsp)
+        {
+            return PrivateKeyInfoFactory.CreatePrivateKeyInfo(ToRsaPrivateCrtKeyParameters(rsaCsp)).ToAsn1Object().GetDerEncoded();
         }
     }
 }

@@ -8,6 +8,7 @@ using Pelranex.ICPBravo.pkcs.pkcs12;
 using Pelranex.ICPBravo.security;
 using Pelranex.ICPBravo.util;
 using Pelranex.ICPBravo.util.validation;
+using ContentInfo = Org.BouncyCastle.Asn1.Pkcs.ContentInfo;
 
 namespace Pelranex.ICPBravo.pkcs.pkcs12.integrity
 {

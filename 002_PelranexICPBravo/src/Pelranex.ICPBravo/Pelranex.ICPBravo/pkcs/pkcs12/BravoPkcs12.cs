@@ -281,7 +281,7 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
             validationReport = new BravoValidationReport();
             if (_certificate != null && _certificate.HasPrivateKey)
             {
-                return _certificate.PrivateKey();
+                return (AsymmetricKeyParameter)_certificate.PrivateKey();
             }
 
             if (String.IsNullOrEmpty(encryptionPassword))

@@ -15,6 +15,8 @@ using Pelranex.ICPBravo.util;
 using Pelranex.ICPBravo.security;
 using Org.BouncyCastle.Asn1.Cms;
 using Pelranex.ICPBravo.cert;
+using ContentInfo = Org.BouncyCastle.Asn1.Pkcs.ContentInfo;
+using EncryptedData = Org.BouncyCastle.Asn1.Cms.EncryptedData;
 
 namespace Pelranex.ICPBravo.pkcs.pkcs12
 {

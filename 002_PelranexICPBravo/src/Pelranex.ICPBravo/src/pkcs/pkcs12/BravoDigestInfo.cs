@@ -1,7 +1,6 @@
 using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.X509;
 using Pelranex.ICPBravo.cert.structure;
-using Pelranex.ICPBravo.cert.structure.mapping;
 
 namespace Pelranex.ICPBravo.pkcs.pkcs12
 {

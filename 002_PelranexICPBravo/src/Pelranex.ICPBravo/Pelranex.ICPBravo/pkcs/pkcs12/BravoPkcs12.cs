@@ -30,7 +30,7 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
         /// <summary>
         /// The encoded PKCS#12
         /// </summary>
-        public byte[] Encoded { get { return _pfx.GetEncoded(); } }
+        public byte[] Encoded { get { return _pfx.GetDerEncoded(); } }
 
         /// <summary>
         /// The BouncyCastle Pfx structure.
@@ -141,7 +141,8 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
 
             Asn1InputStream asn1Is = new Asn1InputStream(pkcs12Bytes);
             Pfx pfx = new Pfx((Asn1Sequence)asn1Is.ReadObject());
-            
+            try
+            {
                 string integrityMode = pfx.AuthSafe.ContentType.Id;
                 switch (integrityMode)
                 {
@@ -164,6 +165,11 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
                 BravoValidationReport getCertificateValidationReport = new BravoValidationReport();
                 pkcs12Item.GetCertificateWithPrivateKey(out getCertificateValidationReport, encryptionPassword, encryptionPublicKey, repository);
                 validationReport.MergeWith(getCertificateValidationReport);
+            }
+            catch (Exception)
+            {
+                validationReport.AddError(new BravoValidationItem(ReportType.Pkcs12, Operation.InvalidPassword, "Wrong password or key!"));
+            }
 
             return pkcs12Item;
         }

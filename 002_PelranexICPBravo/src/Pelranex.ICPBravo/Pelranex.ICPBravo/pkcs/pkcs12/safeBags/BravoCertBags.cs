@@ -82,7 +82,7 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12.safeBags
             this.CertBags.Add(certBag);
             if (addChain)
             {
-                foreach (BravoCertificate chainCert in certificate.CertificateChain())
+                foreach (BravoCertificate chainCert in certificate.CertificateChain().Where(c => c != certificate))
                 {
                     certBag = new BravoCertBag(chainCert);
                     this.CertBags.Add(certBag);

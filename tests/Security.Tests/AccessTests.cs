@@ -72,7 +72,7 @@ namespace Security.Tests
             TestSupport.Run("openssl", "pkcs12 -export -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1 -inkey " + keyFile
                 + " -in " + TestSupport.PemCertificate(certificate) + " -out " + pfx + " -passout pass:" + Password);
             TestSupport.Run("certmgr", "-add -c -p " + Password + " My " + pfx);
-            TestSupport.Run("certmgr", "-importKey -p " + Password + " My " + pfx);
+            TestSupport.Run("certmgr", "-importKey -c -p " + Password + " My " + pfx);
             return keyFile;
         }
     }

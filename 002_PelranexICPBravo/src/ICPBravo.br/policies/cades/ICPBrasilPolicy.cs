@@ -3,7 +3,6 @@ using Pelranex.ICPBravo.ades;
 using Pelranex.ICPBravo.ades.cades.attributes;
 using Pelranex.ICPBravo.cert;
 using Pelranex.ICPBravo.cert.algorithms;
-using Pelranex.ICPBravo.country.br.icpbrasil.policies.cades.adr;
 using Pelranex.ICPBravo.util;
 
 namespace Pelranex.ICPBravo.country.br.icpbrasil.policies.cades

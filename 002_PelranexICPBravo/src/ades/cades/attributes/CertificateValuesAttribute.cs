@@ -36,8 +36,7 @@ namespace Pelranex.ICPBravo.ades.cades.attributes
         private Attribute GenerateAttribute()
         {
 
-            DerSet attributeValues = new DerSet();
-            attributeValues.AddObject(_certificateValues.ToAsn1Object());
+            DerSet attributeValues = new DerSet(_certificateValues.ToAsn1Object());
 
             return new Attribute(Oid.Oid, attributeValues);
         }

@@ -44,8 +44,7 @@ namespace Pelranex.ICPBravo.ades.cades.attributes
         private Attribute GenerateAttribute()
         {
 
-            DerSet attributeValues = new DerSet();
-            attributeValues.AddObject(_signerlocation.ToAsn1Object());
+            DerSet attributeValues = new DerSet(_signerlocation.ToAsn1Object());
 
             return new Attribute(Oid.Oid, attributeValues);
         }

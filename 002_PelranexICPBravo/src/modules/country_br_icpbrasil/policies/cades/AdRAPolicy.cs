@@ -393,5 +393,38 @@ namespace Pelranex.ICPBravo.country.br.icpbrasil.policies.cades
         {
             return GetEncodedUnsignedAttributes();
         }
+
+        /// <summary>
+        ///     The signing-certificate attribute of the current versions (v2.1 and v2.2): signing-certificate-v2.
+        /// </summary>
+        public override BravoOid GetProperSigningCertificate ()
+        {
+            return BravoOidBase.SigningCertificateV2;
+        }
+
+        public override SignaturePolicyAttribute GenProperSigningCertificate (BravoCertificate certificate)
+        {
+            return new SigningCertificateV2Attribute(certificate);
+        }
+
+        /// <summary>
+        ///     Returns the AD-RA policy version of the given OID, or null when there is none.
+        /// </summary>
+        public override Policy RetrivePolicyByOid (string policyOid)
+        {
+            if (policyOid.Equals(BravoOidBase.CadesADRAv10.Id))
+                return new AdRAv10Policy();
+            if (policyOid.Equals(BravoOidBase.CadesADRAv11.Id))
+                return new AdRAv11Policy();
+            if (policyOid.Equals(BravoOidBase.CadesADRAv12.Id))
+                return new AdRAv12Policy();
+            if (policyOid.Equals(BravoOidBase.CadesADRAv20.Id))
+                return new AdRAv20Policy();
+            if (policyOid.Equals(BravoOidBase.CadesADRAv21.Id))
+                return new AdRAv21Policy();
+            if (policyOid.Equals(BravoOidBase.CadesADRAv22.Id))
+                return new AdRAv22Policy();
+            return null;
+        }
     }
 }

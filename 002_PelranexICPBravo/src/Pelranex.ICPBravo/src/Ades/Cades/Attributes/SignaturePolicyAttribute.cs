@@ -95,8 +95,7 @@ namespace Pelranex.ICPBravo.ades.cades.attributes
 
         private Attribute GenerateAttribute()
         {
-            DerSet attrVal = new DerSet();
-            attrVal.AddObject(type.Oid);
+            DerSet attrVal = new DerSet(type.Oid);
             return new Attribute(Oid.Oid, attrVal);
         }
     }
@@ -120,8 +119,7 @@ namespace Pelranex.ICPBravo.ades.cades.attributes
 
         private Attribute GenerateAttribute()
         {
-            DerSet attrVal = new DerSet();
-            attrVal.AddObject(new DerOctetString(Digest));
+            DerSet attrVal = new DerSet(new DerOctetString(Digest));
             return new Attribute(Oid.Oid, attrVal);
         }
     }
@@ -150,8 +148,7 @@ namespace Pelranex.ICPBravo.ades.cades.attributes
 
         private Attribute GenerateAttribute()
         {
-            DerSet attrVal = new DerSet();
-            attrVal.AddObject(new Org.BouncyCastle.Asn1.Cms.Time(Date.UtcDateTime));
+            DerSet attrVal = new DerSet(new Org.BouncyCastle.Asn1.Cms.Time(Date.UtcDateTime));
             return new Attribute(Oid.Oid, attrVal);
         }
     }
@@ -200,8 +197,7 @@ namespace Pelranex.ICPBravo.ades.cades.attributes
 
         private Attribute GenerateAttribute()
         {
-            DerSet attrVal = new DerSet();        
-            attrVal.AddObject(_spid.ToAsn1Object());
+            DerSet attrVal = new DerSet(_spid.ToAsn1Object());
             return new Attribute(Oid.Oid, attrVal);
         }
     }
@@ -234,8 +230,7 @@ namespace Pelranex.ICPBravo.ades.cades.attributes
 
         private Attribute GenerateAttribute()
         {
-            DerSet attrVal = new DerSet();
-            attrVal.AddObject(_cert.ToAsn1Object());
+            DerSet attrVal = new DerSet(_cert.ToAsn1Object());
             return new Attribute(Oid.Oid, attrVal);
         }
     }
@@ -268,8 +263,7 @@ namespace Pelranex.ICPBravo.ades.cades.attributes
 
         private Attribute GenerateAttribute()
         {
-            DerSet attrVal = new DerSet();
-            attrVal.AddObject(_cert.ToAsn1Object());
+            DerSet attrVal = new DerSet(_cert.ToAsn1Object());
             return new Attribute(Oid.Oid, attrVal);
         }
     }

@@ -59,6 +59,34 @@ namespace Pelranex.ICPBravo.ades.cades.policy
 			}
 			return this.GetEncodedSignedAttributes();
 		}
+
+		public override List<BravoOid> GetMustUnsigned()
+		{
+			List<BravoOid> validaOnList = new List<BravoOid>();
+			switch(this.Purpose)
+			{
+				case SignaturePurpose.ForSignature:
+					break;
+			}
+			return validaOnList;
+		}
+
+		public override List<BravoOid> GetOptionalUnsigned()
+		{
+			List<BravoOid> validaOnList = new List<BravoOid>();
+			switch(this.Purpose)
+			{
+				case SignaturePurpose.ForSignature:
+					validaOnList.Add(BravoOidBase.CounterSignature);
+					break;
+			}
+			return validaOnList;
+		}
+
+		public override byte[] GenUnsignedAttributes()
+		{
+			return this.GetEncodedUnsignedAttributes();
+		}
 	}
 	
 	internal class CadesC

@@ -280,7 +280,7 @@ namespace Pelranex.ICPBravo.src.ades.cades
                 }
             }
 
-            return new Org.BouncyCastle.Asn1.DerSet(vector, false);
+            return new Org.BouncyCastle.Asn1.DerSet(vector);
         }
 
         private Asn1Set genCrls()

@@ -171,6 +171,17 @@ namespace Pelranex.ICPBravo.country.br.icpbrasil.policies.cades {
       return GetEncodedUnsignedAttributes();
     }
 
+    /// <summary>
+    ///   The signing-certificate attribute of the current versions (v2.1 and v2.2): signing-certificate-v2.
+    /// </summary>
+    public override BravoOid GetProperSigningCertificate() {
+      return BravoOidBase.SigningCertificateV2;
+    }
+
+    public override SignaturePolicyAttribute GenProperSigningCertificate(BravoCertificate certificate) {
+      return new SigningCertificateV2Attribute(certificate);
+    }
+
     public override Policy RetrivePolicyByOid(String policyOid) {
       if (policyOid.Equals(BravoOidBase.CadesADRBv10.Id))
         // retrieve v1.0 policy

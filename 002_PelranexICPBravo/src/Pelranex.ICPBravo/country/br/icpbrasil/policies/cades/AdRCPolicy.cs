@@ -154,5 +154,36 @@ namespace Pelranex.ICPBravo.country.br.icpbrasil.policies.cades {
       }
       return GetEncodedSignedAttributes();
     }
+
+    public override byte[] GenUnsignedAttributes() {
+      return GetEncodedUnsignedAttributes();
+    }
+
+    /// <summary>
+    ///   The signing-certificate attribute of the current version (v2.1): signing-certificate-v2.
+    /// </summary>
+    public override BravoOid GetProperSigningCertificate() {
+      return BravoOidBase.SigningCertificateV2;
+    }
+
+    public override SignaturePolicyAttribute GenProperSigningCertificate(BravoCertificate certificate) {
+      return new SigningCertificateV2Attribute(certificate);
+    }
+
+    public override Policy RetrivePolicyByOid(String policyOid) {
+      if (policyOid.Equals(BravoOidBase.CadesADRCv10.Id))
+        // retrieve v1.0 policy
+        return new AdRCv10Policy();
+      if (policyOid.Equals(BravoOidBase.CadesADRCv11.Id))
+        // retrieve v1.1 policy
+        return new AdRCv11Policy();
+      if (policyOid.Equals(BravoOidBase.CadesADRCv20.Id))
+        // retrieve v2.0 policy
+        return new AdRCv20Policy();
+      if (policyOid.Equals(BravoOidBase.CadesADRCv21.Id))
+        // retrieve v2.1 policy
+        return new AdRCv21Policy();
+      return null;
+    }
   }
 }

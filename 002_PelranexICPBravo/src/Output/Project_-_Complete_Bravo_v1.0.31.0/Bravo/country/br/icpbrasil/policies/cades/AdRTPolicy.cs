@@ -207,5 +207,53 @@ namespace Pelranex.ICPBravo.country.br.icpbrasil.policies.cades
 
             return GetEncodedSignedAttributes();
         }
+
+        /// <summary>
+        /// Gera os atributos <code>unsigned attributes</code> já adicionados à política.
+        /// </summary>
+        public override byte[] GenUnsignedAttributes()
+        {
+            return GetEncodedUnsignedAttributes();
+        }
+
+        /// <summary>
+        /// O atributo signing-certificate da versão atual (v2.1): signing-certificate-v2.
+        /// </summary>
+        public override BravoOid GetProperSigningCertificate()
+        {
+            return BravoOidBase.SigningCertificateV2;
+        }
+
+        /// <summary>
+        /// Gera o atributo signing-certificate-v2 do certificado.
+        /// </summary>
+        public override SignaturePolicyAttribute GenProperSigningCertificate(BravoCertificate certificate)
+        {
+            return new SigningCertificateV2Attribute(certificate);
+        }
+
+        /// <summary>
+        /// Retorna a versão da política AD-RT que corresponde ao OID, ou null.
+        /// </summary>
+        public override Policy RetrivePolicyByOid(string policyOid)
+        {
+            if (policyOid.Equals(BravoOidBase.CadesADRTv10.Id))
+            {
+                return new AdRTv10Policy();
+            }
+            if (policyOid.Equals(BravoOidBase.CadesADRTv11.Id))
+            {
+                return new AdRTv11Policy();
+            }
+            if (policyOid.Equals(BravoOidBase.CadesADRTv20.Id))
+            {
+                return new AdRTv20Policy();
+            }
+            if (policyOid.Equals(BravoOidBase.CadesADRTv21.Id))
+            {
+                return new AdRTv21Policy();
+            }
+            return null;
+        }
     }
 }

@@ -213,5 +213,53 @@ namespace Pelranex.ICPBravo.country.br.icpbrasil.policies.cades
 
             return GetEncodedSignedAttributes();
         }
+
+        /// <summary>
+        /// Gera os atributos <code>unsigned attributes</code> já adicionados à política.
+        /// </summary>
+        public override byte[] GenUnsignedAttributes()
+        {
+            return GetEncodedUnsignedAttributes();
+        }
+
+        /// <summary>
+        /// O atributo signing-certificate da versão atual (v2.1): signing-certificate-v2.
+        /// </summary>
+        public override BravoOid GetProperSigningCertificate()
+        {
+            return BravoOidBase.SigningCertificateV2;
+        }
+
+        /// <summary>
+        /// Gera o atributo signing-certificate-v2 do certificado.
+        /// </summary>
+        public override SignaturePolicyAttribute GenProperSigningCertificate(BravoCertificate certificate)
+        {
+            return new SigningCertificateV2Attribute(certificate);
+        }
+
+        /// <summary>
+        /// Retorna a versão da política AD-RV que corresponde ao OID, ou null.
+        /// </summary>
+        public override Policy RetrivePolicyByOid(string policyOid)
+        {
+            if (policyOid.Equals(BravoOidBase.CadesADRVv10.Id))
+            {
+                return new AdRVv10Policy();
+            }
+            if (policyOid.Equals(BravoOidBase.CadesADRVv11.Id))
+            {
+                return new AdRVv11Policy();
+            }
+            if (policyOid.Equals(BravoOidBase.CadesADRVv20.Id))
+            {
+                return new AdRVv20Policy();
+            }
+            if (policyOid.Equals(BravoOidBase.CadesADRVv21.Id))
+            {
+                return new AdRVv21Policy();
+            }
+            return null;
+        }
     }
 }

@@ -26,6 +26,22 @@ namespace Pelranex.ICPBravo.country.br.icpbrasil.policies.cades
             {
                 return new AdRBPolicy().RetrivePolicyByOid(policyOid);
             }
+            if (policyOid.StartsWith(BravoOidBase.CadesADRT.Id))
+            {
+                return new AdRTPolicy().RetrivePolicyByOid(policyOid);
+            }
+            if (policyOid.StartsWith(BravoOidBase.CadesADRV.Id))
+            {
+                return new AdRVPolicy().RetrivePolicyByOid(policyOid);
+            }
+            if (policyOid.StartsWith(BravoOidBase.CadesADRC.Id))
+            {
+                return new AdRCPolicy().RetrivePolicyByOid(policyOid);
+            }
+            if (policyOid.StartsWith(BravoOidBase.CadesADRA.Id))
+            {
+                return new AdRAPolicy().RetrivePolicyByOid(policyOid);
+            }
 
             return null;
         }

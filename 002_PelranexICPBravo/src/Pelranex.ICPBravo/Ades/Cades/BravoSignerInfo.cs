@@ -145,6 +145,7 @@ namespace Pelranex.ICPBravo.ades.cades
 
         private byte[] Sign(byte[] content, BravoValidationReport validationReport)
         {
+            this.Policy.Certificate = this.Signer;
             byte[] mustSigned = this.Policy.GenSignedAttributes(content, new DigestManager(SelectDigestAlgorithm()), this.Signer);
 
             if (this.Signature==null)
@@ -186,6 +187,7 @@ namespace Pelranex.ICPBravo.ades.cades
                 Asn1Set sigedAttr = this.Policy.EncodeSignedAttributes();
                 AlgorithmIdentifier sigAlg = this.genSignatureAlgorithm();
                 Asn1OctetString signatureOs = this.genSignatureValue(tbs);
+                this.Policy.GenUnsignedAttributes();
                 Asn1Set unsigedAttr = this.Policy.EncodeUnsignedAttributes();
                 return new SignerInfo(sigId, sigDigestAlg, sigedAttr, sigAlg, signatureOs, unsigedAttr);
             }

@@ -70,7 +70,7 @@ namespace Pelranex.ICPBravo.ades.cades.attributes
 			{
 				return new CertificateValuesAttribute(attribute);
 			}
-			else return null;
+			else return new UnknowAttr(attribute);
 		}
     }
 	public class ContentType:SignaturePolicyAttribute

@@ -3,7 +3,6 @@ using Pelranex.ICPBravo.ades;
 using Pelranex.ICPBravo.ades.cades.attributes;
 using Pelranex.ICPBravo.cert;
 using Pelranex.ICPBravo.cert.algorithms;
-using Pelranex.ICPBravo.country.br.icpbrasil.policies.cades.adr;
 using Pelranex.ICPBravo.util;
 
 namespace Pelranex.ICPBravo.country.br.icpbrasil.policies.cades
@@ -26,6 +25,22 @@ namespace Pelranex.ICPBravo.country.br.icpbrasil.policies.cades
             if (policyOid.StartsWith(BravoOidBase.CadesADRB.Id))
             {
                 return new AdRBPolicy().RetrivePolicyByOid(policyOid);
+            }
+            if (policyOid.StartsWith(BravoOidBase.CadesADRT.Id))
+            {
+                return new AdRTPolicy().RetrivePolicyByOid(policyOid);
+            }
+            if (policyOid.StartsWith(BravoOidBase.CadesADRV.Id))
+            {
+                return new AdRVPolicy().RetrivePolicyByOid(policyOid);
+            }
+            if (policyOid.StartsWith(BravoOidBase.CadesADRC.Id))
+            {
+                return new AdRCPolicy().RetrivePolicyByOid(policyOid);
+            }
+            if (policyOid.StartsWith(BravoOidBase.CadesADRA.Id))
+            {
+                return new AdRAPolicy().RetrivePolicyByOid(policyOid);
             }
 
             return null;

@@ -23,6 +23,7 @@ namespace Pelranex.ICPBravo.ades.cades.attributes
         }
 
         public CertificateValuesAttribute(List<BravoCertificate> certificates)
+            : base((Attribute)null, Oid)
         {
             Asn1EncodableVector vv = new Asn1EncodableVector();
             foreach (BravoCertificate cert in certificates )
@@ -36,8 +37,7 @@ namespace Pelranex.ICPBravo.ades.cades.attributes
         private Attribute GenerateAttribute()
         {
 
-            DerSet attributeValues = new DerSet();
-            attributeValues.AddObject(_certificateValues.ToAsn1Object());
+            DerSet attributeValues = new DerSet(_certificateValues.ToAsn1Object());
 
             return new Attribute(Oid.Oid, attributeValues);
         }

@@ -21,6 +21,7 @@ namespace Pelranex.ICPBravo.ades.cades.attributes
         }
 
         public SignerLocationAttribute(string countryName = "", string localityName= "", List<string> postalAddress = null)
+            : base((Attribute)null, Oid)
         {
             Asn1EncodableVector vv = new Asn1EncodableVector();
             if (postalAddress != null)
@@ -44,8 +45,7 @@ namespace Pelranex.ICPBravo.ades.cades.attributes
         private Attribute GenerateAttribute()
         {
 
-            DerSet attributeValues = new DerSet();
-            attributeValues.AddObject(_signerlocation.ToAsn1Object());
+            DerSet attributeValues = new DerSet(_signerlocation.ToAsn1Object());
 
             return new Attribute(Oid.Oid, attributeValues);
         }

@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.Esf;
 using Org.BouncyCastle.Asn1.Pkcs;
@@ -370,15 +367,10 @@ namespace Security.Tests
         public void AttachedCrls_CarryTheIssuerCrl()
         {
             byte[] crl = CrlBytes();
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            var server = new Thread(() => Serve(listener, crl)) { IsBackground = true };
-            server.Start();
-            try
+            using (var server = new LoopbackServer { Answer = target => crl })
             {
                 var keys = TestSupport.NewKeyPair(1024);
-                string url = "http://127.0.0.1:" + port + "/ac.crl";
+                string url = server.Url("ac.crl");
                 var signer = NewSigner("CN=Signatario LCR", keys, BravoOidBase.RsaWithSha256Encryption, g => g.AddExtension(X509Extensions.CrlDistributionPoints, false,
                     new CrlDistPoint(new[] { new DistributionPoint(new DistributionPointName(new GeneralNames(new GeneralName(GeneralName.UniformResourceIdentifier, url))), null, null) })));
                 var data = new Cades { AttachedCrls = true };
@@ -388,39 +380,6 @@ namespace Security.Tests
                 var crls = new CmsSignedData(package).GetCrls("Collection").GetMatches(null).Cast<X509Crl>().ToList();
                 Assert.Equal(crl, Assert.Single(crls).GetEncoded());
                 OpensslAccepts(package, extra: "-crl_check");
-            }
-            finally
-            {
-                listener.Stop();
-            }
-        }
-
-        private static void Serve(TcpListener listener, byte[] body)
-        {
-            try
-            {
-                while (true)
-                {
-                    using (var client = listener.AcceptTcpClient())
-                    using (var stream = client.GetStream())
-                    {
-                        var request = new StringBuilder();
-                        var buffer = new byte[1024];
-                        while (!request.ToString().Contains("\r\n\r\n"))
-                        {
-                            int read = stream.Read(buffer, 0, buffer.Length);
-                            if (read == 0) break;
-                            request.Append(Encoding.ASCII.GetString(buffer, 0, read));
-                        }
-                        byte[] head = Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nContent-Type: application/pkix-crl\r\nContent-Length: " + body.Length + "\r\n\r\n");
-                        stream.Write(head, 0, head.Length);
-                        stream.Write(body, 0, body.Length);
-                    }
-                }
-            }
-            catch (Exception)
-            {
-                // listener parado
             }
         }
 

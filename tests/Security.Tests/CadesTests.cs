@@ -212,6 +212,24 @@ namespace Security.Tests
             AssertValid(ReadAndValidate(File.ReadAllBytes(output)));
         }
 
+        // Issue #10: assinante identificado pelo identificador de chave (openssl -keyid) e assinatura anexada sem conteúdo.
+        [Fact]
+        public void SignerByKeyIdentifier_Validates_AndAttachedWithoutContent_ReportsIt()
+        {
+            string output = TestSupport.TempFile("keyid.p7s", null);
+            TestSupport.Run("openssl", "cms -sign -binary -nodetach -cades -nosmimecap -keyid -md sha256 -outform DER -in " + ContentFile
+                + " -signer " + TestSupport.PemCertificate(Signer) + " -inkey " + TestSupport.PemKey(Keys.Private) + " -out " + output);
+            Assert.True(SignerOf(File.ReadAllBytes(output)).SignerID.SubjectKeyIdentifier != null);
+
+            AssertValid(ReadAndValidate(File.ReadAllBytes(output)));
+
+            var data = new BravoSignedData();
+            data.Attached = true;
+            data.AddSigner(Signer, AdRBPolicy.GetProperVersion(Signer));
+            data.GenSignaturePackage();
+            Assert.Contains(data.ValidationReport.Errors, e => e.Message == "Content not found" && e.Operation == Operation.ObjectNotFound);
+        }
+
         // Regra CAdES-BES: sem signing-certificate-v2 falta atributo; um atributo desconhecido (smimeCapabilities)
         // é mantido, não é permitido, e a assinatura continua verificável.
         [Fact]

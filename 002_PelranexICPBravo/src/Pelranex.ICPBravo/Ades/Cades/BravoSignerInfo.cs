@@ -56,7 +56,7 @@ namespace Pelranex.ICPBravo.ades.cades
                 }
                 else if (signerIdentifier.subjectKeyIdentifier != null)
                 {
-                    if (signerIdentifier.subjectKeyIdentifier.GetOctets().Equals(cert.SubjectKeyIdentifier))
+                    if (Org.BouncyCastle.Utilities.Arrays.AreEqual(signerIdentifier.subjectKeyIdentifier.GetOctets(), cert.SubjectKeyIdentifier))
                     {
                         return cert;
                     }

@@ -207,7 +207,7 @@ namespace Pelranex.ICPBravo.src.ades.cades
             ContentInfo encapsulatedContent = genEncapsulatedContent();
             Asn1Set certificates = genCertificates();
             Asn1Set crls = genCrls();
-            Asn1Set signerInfoSet = genSignerInfos();
+            Asn1Set signerInfoSet = ValidationReport.IsValid ? genSignerInfos() : null;
 
             if(ValidationReport.IsValid == false)
             {

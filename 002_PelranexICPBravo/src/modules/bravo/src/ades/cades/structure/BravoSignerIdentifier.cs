@@ -15,7 +15,7 @@ namespace Pelranex.ICPBravo.src.ades.cades.structure
             if (!signerId.IsTagged)
                 si.issuerAndSerialNumber = IssuerAndSerialNumber.GetInstance(signerId.ID);
             else
-                si.subjectKeyIdentifier = Asn1OctetString.GetInstance(signerId.GetEncoded());
+                si.subjectKeyIdentifier = Asn1OctetString.GetInstance(signerId.ID);
 
             return si;
         }

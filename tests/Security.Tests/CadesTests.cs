@@ -103,6 +103,17 @@ namespace Security.Tests
                 + (attached ? "" : " -content " + ContentFile) + " -out /dev/null " + extra);
         }
 
+        /// <summary>
+        /// Assinatura anexada do conteúdo de teste feita pelo openssl com a chave do assinante SHA-256.
+        /// </summary>
+        private static byte[] OpensslSignature(string options)
+        {
+            string output = TestSupport.TempFile("openssl.p7s", null);
+            TestSupport.Run("openssl", "cms -sign -binary -nodetach " + options + " -md sha256 -outform DER -in " + ContentFile
+                + " -signer " + TestSupport.PemCertificate(Signer) + " -inkey " + TestSupport.PemKey(Keys.Private) + " -out " + output);
+            return File.ReadAllBytes(output);
+        }
+
         private static SignerInformation SignerOf(byte[] package)
         {
             return new CmsSignedData(package).GetSignerInfos().GetSigners().Cast<SignerInformation>().Single();
@@ -205,23 +216,17 @@ namespace Security.Tests
         [Fact]
         public void OpensslCadesSignature_ReadsAndValidates()
         {
-            string output = TestSupport.TempFile("openssl.p7s", null);
-            TestSupport.Run("openssl", "cms -sign -binary -nodetach -cades -nosmimecap -md sha256 -outform DER -in " + ContentFile
-                + " -signer " + TestSupport.PemCertificate(Signer) + " -inkey " + TestSupport.PemKey(Keys.Private) + " -out " + output);
-
-            AssertValid(ReadAndValidate(File.ReadAllBytes(output)));
+            AssertValid(ReadAndValidate(OpensslSignature("-cades -nosmimecap")));
         }
 
         // Issue #10: assinante identificado pelo identificador de chave (openssl -keyid) e assinatura anexada sem conteúdo.
         [Fact]
         public void SignerByKeyIdentifier_Validates_AndAttachedWithoutContent_ReportsIt()
         {
-            string output = TestSupport.TempFile("keyid.p7s", null);
-            TestSupport.Run("openssl", "cms -sign -binary -nodetach -cades -nosmimecap -keyid -md sha256 -outform DER -in " + ContentFile
-                + " -signer " + TestSupport.PemCertificate(Signer) + " -inkey " + TestSupport.PemKey(Keys.Private) + " -out " + output);
-            Assert.True(SignerOf(File.ReadAllBytes(output)).SignerID.SubjectKeyIdentifier != null);
+            byte[] package = OpensslSignature("-cades -nosmimecap -keyid");
+            Assert.True(SignerOf(package).SignerID.SubjectKeyIdentifier != null);
 
-            AssertValid(ReadAndValidate(File.ReadAllBytes(output)));
+            AssertValid(ReadAndValidate(package));
 
             var data = new BravoSignedData();
             data.Attached = true;
@@ -235,11 +240,7 @@ namespace Security.Tests
         [Fact]
         public void OpensslPlainSignature_ReportsMissingAndUnknownAttributesButKeepsSignature()
         {
-            string output = TestSupport.TempFile("openssl.p7s", null);
-            TestSupport.Run("openssl", "cms -sign -binary -nodetach -md sha256 -outform DER -in " + ContentFile
-                + " -signer " + TestSupport.PemCertificate(Signer) + " -inkey " + TestSupport.PemKey(Keys.Private) + " -out " + output);
-
-            var report = ReadAndValidate(File.ReadAllBytes(output));
+            var report = ReadAndValidate(OpensslSignature(""));
 
             Assert.Contains("1.2.840.113549.1.9.16.2.47", Errors(report, Operation.AttributeNotFound));
             Assert.Contains("1.2.840.113549.1.9.15", Errors(report, Operation.AttributeNowAllowed));

@@ -10,6 +10,7 @@ using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Generators;
+using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.Math;
 using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.Security;
@@ -44,11 +45,23 @@ namespace Security.Tests
         {
         }
 
+        /// <summary>
+        /// Par RSA novo, com D e as partes CRT do comprimento cheio: o Mono grava a chave do repositório com zeros
+        /// à esquerda até o tamanho do módulo (ou da metade dele), e o BTLS recusa esse inteiro; o certificado fica sem chave.
+        /// </summary>
         public static AsymmetricCipherKeyPair NewKeyPair(int bits = 2048)
         {
             var generator = new RsaKeyPairGenerator();
             generator.Init(new KeyGenerationParameters(Random, bits));
-            return generator.GenerateKeyPair();
+            while (true)
+            {
+                var pair = generator.GenerateKeyPair();
+                var key = (RsaPrivateCrtKeyParameters)pair.Private;
+                if (key.Exponent.BitLength > bits - 8 && Array.TrueForAll(new[] { key.P, key.Q, key.DP, key.DQ, key.QInv }, part => part.BitLength > bits / 2 - 8))
+                {
+                    return pair;
+                }
+            }
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace Pelranex.ICPBravo.ades
     {
         #region Members
 
-        protected readonly string DateTimeFormat = "yyyyMMddhhmmssZ";
+        protected readonly string DateTimeFormat = "yyyyMMddHHmmssZ";
         protected readonly CultureInfo FormatProvider = System.Globalization.CultureInfo.InvariantCulture;
 
         #endregion Members

@@ -26,17 +26,17 @@ namespace Pelranex.ICPBravo.security
             return DotNetUtilities.GetRsaPublicKey(rsaCsp);
         }
 
-        public static RsaPrivateCrtKeyParameters ToRsaPrivateCrtKeyParameters(RSACryptoServiceProvider rsaCsp)
+        public static RsaPrivateCrtKeyParameters ToRsaPrivateCrtKeyParameters(RSA rsa)
         {
-            return (RsaPrivateCrtKeyParameters)DotNetUtilities.GetRsaKeyPair(rsaCsp).Private;
+            return (RsaPrivateCrtKeyParameters)DotNetUtilities.GetRsaKeyPair(rsa).Private;
         }
 
         /// <summary>
         /// Serializa a chave privada RSA em PKCS#8 (PrivateKeyInfo, DER).
         /// </summary>
-        public byte[] SerializePrivateKey(RSACryptoServiceProvider rsaCsp)
+        public byte[] SerializePrivateKey(RSA rsa)
         {
-            return PrivateKeyInfoFactory.CreatePrivateKeyInfo(ToRsaPrivateCrtKeyParameters(rsaCsp)).ToAsn1Object().GetDerEncoded();
+            return PrivateKeyInfoFactory.CreatePrivateKeyInfo(ToRsaPrivateCrtKeyParameters(rsa)).ToAsn1Object().GetDerEncoded();
         }
     }
 }

@@ -269,7 +269,7 @@ namespace ICPBravoAccess.Windows.Common.core
     public byte[] SignHash(byte[] toSign, string thumbprint, string algorithm)
     {
       var certificate = GetCertificate(thumbprint);
-      if (certificate.HasDigitalSignatureSupport && certificate.HasPrivateKey) {};
+      if (certificate == null || !certificate.HasDigitalSignatureSupport || !certificate.HasPrivateKey) { return null; };
       BravoOid alg = null;
       if (!string.IsNullOrEmpty(algorithm))
       {
@@ -345,7 +345,7 @@ namespace ICPBravoAccess.Windows.Common.core
         return InstalationStatus.INSTALLED;
       }
 
-      return InstalationStatus.NONE;
+      return InstalationStatus.INSTALLED;
     }
 
     /// <summary>

@@ -60,14 +60,14 @@ namespace Pelranex.ICPBravo.src.cert.algorithms
 
         public override byte[] Decrypt(byte[] toDecrypt, bool fOAEP = true)
         {
-            Pkcs1Encoding pkc1 = new Pkcs1Encoding(new RsaEngine());
+            IAsymmetricBlockCipher pkc1 = fOAEP ? (IAsymmetricBlockCipher)new OaepEncoding(new RsaEngine()) : new Pkcs1Encoding(new RsaEngine());
             pkc1.Init(false, Key);
             return pkc1.ProcessBlock(toDecrypt, 0, toDecrypt.Length);
         }
 
         public override byte[] Encrypt(byte[] toEncrypt, bool fOAEP = true)
         {
-            Pkcs1Encoding pkc1 = new Pkcs1Encoding(new RsaEngine());
+            IAsymmetricBlockCipher pkc1 = fOAEP ? (IAsymmetricBlockCipher)new OaepEncoding(new RsaEngine()) : new Pkcs1Encoding(new RsaEngine());
             pkc1.Init(true, Key);
             return pkc1.ProcessBlock(toEncrypt, 0, toEncrypt.Length);
         }

@@ -94,7 +94,7 @@ namespace Pelranex.ICPBravo.cert.structure{
     }
 
     public void GenerateIpAddress(string address){
-      byte[] bytes = Encoding.UTF8.GetBytes(address);
+      byte[] bytes = System.Net.IPAddress.Parse(address).GetAddressBytes();
       GenerateIpAddress(bytes);
     }
 

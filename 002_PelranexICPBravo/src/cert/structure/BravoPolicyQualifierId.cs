@@ -6,7 +6,7 @@ namespace Pelranex.ICPBravo.cert.structure
 {
     class BravoPolicyQualifierId
     {
-        private PolicyQualifierID _policyQualifierId;
+        private DerObjectIdentifier _policyQualifierId;
 
         public DerObjectIdentifier PolicyQualifierId {
             get {
@@ -21,7 +21,7 @@ namespace Pelranex.ICPBravo.cert.structure
         public static BravoPolicyQualifierId GetInstance(DerObjectIdentifier policyQualifierIdObj){
             return new BravoPolicyQualifierId()
             {
-                _policyQualifierId = policyQualifierIdObj as PolicyQualifierID
+                _policyQualifierId = policyQualifierIdObj
             };
 
         }

@@ -39,7 +39,7 @@ namespace Pelranex.ICPBravo.ades.cades
             BravoSignerInfo sInfo = new BravoSignerInfo();
             sInfo.DecodeSignedInfo(signerInfo);
             sInfo.Signer = sInfo.SelectSignerFromChain(certificateChain);
-            sInfo.Signer.CompleteCertificateChain(certificateChain);
+            sInfo.Signer?.CompleteCertificateChain(certificateChain);
             return sInfo;
         }
 
@@ -232,6 +232,11 @@ namespace Pelranex.ICPBravo.ades.cades
         public BravoValidationReport Validate(BravoCertificateRepository trustedChain, List<BravoCrl> crlChain, bool validateCertificate)
         {
             this.validationReport = new BravoValidationReport();
+            if (this.Signer == null)
+            {
+                this.validationReport.AddError(new BravoValidationItem(ReportType.Certificate, Operation.ObjectNotFound, "Signer not found"));
+                return this.validationReport;
+            }
             DateTimeOffset signingTime = GetSigningTime();
             if (validateCertificate)
             {

@@ -105,7 +105,7 @@ namespace Pelranex.ICPBravo.cert.crl
         /// <returns>Informe de validación de la firma</returns>
         public BravoValidationReport CheckSignature(BravoCertificate issuerCertificate)
         {
-            return issuerCertificate.Crypto.Verify(_crlStruct.TbsCertList.GetEncoded(), Signature, issuerCertificate.SignatureHashAlgorithm);
+            return issuerCertificate.Crypto.Verify(_crlStruct.TbsCertList.GetEncoded(), Signature, BravoOidBase.GetBravoOid(SigAlgOid));
         }
 
         /// <summary>

@@ -41,6 +41,7 @@ namespace Pelranex.ICPBravo.cert.structure
         {
             BravoAlgorithmIdentifier bravoAlgorithmIdentifier = new BravoAlgorithmIdentifier();
 
+            bravoAlgorithmIdentifier.AlgorithmIdentifier = alg;
             bravoAlgorithmIdentifier.Algorithm = BravoOidBase.GetBravoOid(alg.ObjectID.Id);
 
             if ((alg.Parameters != null) && !(alg.Parameters is Asn1Null))
@@ -79,7 +80,7 @@ namespace Pelranex.ICPBravo.cert.structure
             }
 
             DerSequence seq = new DerSequence(v);
-            AlgorithmIdentifier = new AlgorithmIdentifier(algorithmOid.Oid, seq);
+            AlgorithmIdentifier = new AlgorithmIdentifier(algorithmOid.Oid, v.Count == 0 ? (Asn1Encodable)DerNull.Instance : seq);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace Pelranex.ICPBravo.ades.cades.attributes
         public AttributeRevocationRefsAttribute(Attribute att)
             :base(att, Oid)
         {
-            DerSet attrValues = (DerSet)att.AttrValues;
+            Asn1Sequence attrValues = Asn1Sequence.GetInstance(att.AttrValues[0]);
             Asn1EncodableVector v = new Asn1EncodableVector();
 
             for (int i = 0; i < attrValues.Count; i++)

@@ -44,7 +44,7 @@ namespace Pelranex.ICPBravo.ades.cades.attributes
 
         public string ContentDescription
         {
-            get { return _contentDescription.GetString(); }
+            get { return _contentDescription?.GetString(); }
         }
 
     }

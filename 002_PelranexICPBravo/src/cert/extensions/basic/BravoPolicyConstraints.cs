@@ -16,7 +16,7 @@ namespace Pelranex.ICPBravo.cert.extensions
 
         public int RequireExplicitPolicy
         {
-            get { return ((DerInteger)this._policyConstraints.RequireExplicitPolicy.GetObject()).Value.IntValue; }
+            get { return DerInteger.GetInstance(this._policyConstraints.RequireExplicitPolicy, false).Value.IntValue; }
         }
         public bool HasRequireExplicitPolicy
         {
@@ -30,7 +30,7 @@ namespace Pelranex.ICPBravo.cert.extensions
 
         public int InhibitPolicyMapping
         {
-            get { return ((DerInteger)this._policyConstraints.InhibitPolicyMapping.GetObject()).Value.IntValue; }
+            get { return DerInteger.GetInstance(this._policyConstraints.InhibitPolicyMapping, false).Value.IntValue; }
         }
         public bool HasInhibitPolicyMapping
         {

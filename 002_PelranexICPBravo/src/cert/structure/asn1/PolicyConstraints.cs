@@ -48,12 +48,12 @@ namespace Pelranex.ICPBravo.cert.structure.asn1{
       if (requireExplicitPolicy.HasValue){
         var bytes = new DerInteger(requireExplicitPolicy.Value);
         _requireExplicitPolicy =
-          new DerTaggedObject(0, bytes.ToAsn1Object());
+          new DerTaggedObject(false, 0, bytes.ToAsn1Object());
       }
 
       if (inhibitPolicyMapping.HasValue){
         var bytes = new DerInteger(inhibitPolicyMapping.Value);
-        _inhibitPolicyMapping = new DerTaggedObject(1, bytes.ToAsn1Object());
+        _inhibitPolicyMapping = new DerTaggedObject(false, 1, bytes.ToAsn1Object());
       }
     }
 

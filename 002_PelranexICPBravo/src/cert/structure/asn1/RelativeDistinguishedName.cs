@@ -157,6 +157,7 @@ namespace Pelranex.ICPBravo.cert.structure.asn1
         }
       }
 
+      orderedList.AddRange(_atributeAndTypeValues.Where(c => !orderedList.Contains(c)));
       _atributeAndTypeValues.Clear();
       _atributeAndTypeValues = orderedList;
     }
@@ -216,6 +217,7 @@ namespace Pelranex.ICPBravo.cert.structure.asn1
     }
 
     public string ToDnString(bool ordering = false){
+      var unsorted = new List<Asn1Set>(_atributeAndTypeValues);
       Sort(ordering);
       StringBuilder sb = new StringBuilder();
       for (int i = 0; i < _atributeAndTypeValues.Count; i++){
@@ -237,6 +239,7 @@ namespace Pelranex.ICPBravo.cert.structure.asn1
         }
       }
 
+      _atributeAndTypeValues = unsorted;
       return sb.ToString();
     }
 

@@ -27,12 +27,12 @@ namespace Pelranex.ICPBravo.cert.structure.asn1{
       var enumerator = obj.GetEnumerator();
       while (enumerator.MoveNext()){
         object current = enumerator.Current;
-        if (current is NoticeReference){
-          NoticeReference = BravoNoticeReference.GetInstance((NoticeReference) current);
+        if (current is Asn1Sequence){
+          NoticeReference = BravoNoticeReference.GetInstance((Asn1Sequence) current);
         }
 
-        if (current is DisplayText){
-          DisplayText = BravoDisplayText.GetInstance((DisplayText) current);
+        if (current is IAsn1String){
+          DisplayText = BravoDisplayText.GetInstance(Org.BouncyCastle.Asn1.X509.DisplayText.GetInstance(current));
         }
       }
     }

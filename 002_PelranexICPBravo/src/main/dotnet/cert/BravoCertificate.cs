@@ -564,7 +564,7 @@ namespace Pelranex.ICPBravo.cert
                 if (distributionPoints != null)
                 {
                     var downloadCrl = BravoCrl.GetCrlFromDownload(distributionPoints, DateTimeOffset.Now, null, null);
-                    crls = IssuerCertificate.CrlChain();
+                    crls = IssuerCertificate?.CrlChain() ?? new List<BravoCrl>();
                     crls.Add(downloadCrl);
                 }
             }
@@ -642,7 +642,7 @@ namespace Pelranex.ICPBravo.cert
 
 
 
-            if (!IsAutoSign())
+            if (!IsAutoSign() && IssuerCertificate != null)
             {
                 IssuerCertificate.CompleteAndValidateCertificateChain(CertificateChainRepository(), report);
             }
@@ -825,7 +825,7 @@ namespace Pelranex.ICPBravo.cert
             // 2. Se não for autoassinado, envia para verificação do emissor
             if (IsAutoSign())
             {
-                if (trustedChains.GetCertificateBySubjectKeyIdentifier(SubjectKeyIdentifier) == null)
+                if (!trustedChains.IsTrusted(this))
                 {
                     validateReport.AddError(new BravoValidationItem(ReportType.Certificate, Operation.RootNotTrusted, "O certificado {0} root não é confiavél.", SubjectName));
                 }

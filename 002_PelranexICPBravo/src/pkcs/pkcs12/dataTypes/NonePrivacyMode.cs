@@ -38,11 +38,6 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12.dataTypes
         {
             if (SafeContents == null)
             {
-                if (encryptionPassword == null)
-                {
-                    return null;
-                }
-
                  SafeContents = BravoSafeContents.GetInstance(sequence);
             }
 

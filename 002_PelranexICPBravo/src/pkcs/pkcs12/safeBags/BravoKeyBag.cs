@@ -35,7 +35,7 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12.safeBags
 
             //RSA 
             if (oidStr == "1.2.840.113549.1.1.1")
-                retorno.PrivateKey = DecodeRsaPrivateKey(retorno._privateKeyInfo.PrivateKey.GetEncoded());
+                retorno.PrivateKey = DecodeRsaPrivateKey(retorno._privateKeyInfo.GetEncoded());
 
             return retorno;
         }

@@ -52,6 +52,11 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12.safeBags
                                           BravoAlgorithmIdentifier algorithmIdentifier = null,
                                           bool wrongPkcs12Zero = false)
         {
+            if (algorithmIdentifier == null)
+            {
+                algorithmIdentifier = new BravoAlgorithmIdentifier(BravoOidBase.PbeShaAnd3Key3DesCbc, BravoUtil.GenerateRandomBytes(20), 1024);
+            }
+
             var cyphered = BravoMacOperations.EncodeContent(password, privateKey,algorithmIdentifier, wrongPkcs12Zero);
 
             var encryptedPrivateKeyInfo = new EncryptedPrivateKeyInfo(algorithmIdentifier.AlgorithmIdentifier, cyphered);

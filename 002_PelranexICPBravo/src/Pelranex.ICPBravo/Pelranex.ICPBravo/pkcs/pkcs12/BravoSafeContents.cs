@@ -91,7 +91,7 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
             SafeBag safeBag = bravoPkcs8ShroudedKeyBag.SafeBag;
 
             return GeneratedContentInfoPrivacyMode(privacyMode, GenerateSafeContent(safeBag), 
-                encryptionPassword, encryptionPublickey, null);
+                encryptionPassword, encryptionPublickey, algorithmIdentifier);
         }
 
         /// <summary>

@@ -58,7 +58,7 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
             return null;
         }
 
-        public BravoPkcs12Generator(IntegrityMode integrityMode)
+        public BravoPkcs12Generator(IntegrityMode integrityMode) : this()
         {
             _integrityMode = integrityMode;
         }
@@ -70,18 +70,20 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
         }
 
 
-        public void AddPkcs8ShroudedKeyBag(object privateKey, PrivacyMode privacyMode, BravoAlgorithmIdentifier algorithmIdentifier = null)
+        public BravoValidationReport AddPkcs8ShroudedKeyBag(object privateKey, PrivacyMode privacyMode, BravoAlgorithmIdentifier algorithmIdentifier = null)
         {
 
             if (privateKey is AsymmetricKeyParameter)
             {
-                AddPkcs8ShroudedKeyBag((AsymmetricKeyParameter)privateKey, privacyMode, algorithmIdentifier);
-                return;
+                return AddPkcs8ShroudedKeyBag((AsymmetricKeyParameter)privateKey, privacyMode, algorithmIdentifier);
             }
             if (privateKey is System.Security.Cryptography.AsymmetricAlgorithm)
             {
-                AddPkcs8ShroudedKeyBag((System.Security.Cryptography.AsymmetricAlgorithm)privateKey, privacyMode, algorithmIdentifier);
+                return AddPkcs8ShroudedKeyBag((System.Security.Cryptography.AsymmetricAlgorithm)privateKey, privacyMode, algorithmIdentifier);
             }
+            var report = validateParams();
+            report.AddError(new BravoValidationItem(ReportType.Pkcs12, Operation.PrivateKeyNotFound, "Private Key Not Found!"));
+            return report;
         }
         public BravoValidationReport AddPkcs8ShroudedKeyBag(AsymmetricKeyParameter privateKey, PrivacyMode privacyMode, BravoAlgorithmIdentifier algorithmIdentifier = null)
         {
@@ -107,13 +109,13 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
             if (!report.IsValid)
                 return report;
 
-            if (privateKey == null)
+            if (!(privateKey is System.Security.Cryptography.RSA))
             {
                 report.AddError(new BravoValidationItem(ReportType.Pkcs12, Operation.PrivateKeyNotFound, "Private Key Not Found!"));
                 return report;
             }
 
-            byte[] bravoPrivateKey = new BravoPrivateKeyFactory().SerializePrivateKey((System.Security.Cryptography.RSACryptoServiceProvider)privateKey);
+            byte[] bravoPrivateKey = new BravoPrivateKeyFactory().SerializePrivateKey((System.Security.Cryptography.RSA)privateKey);
             AddPkcs8ShroudedKeyBag(bravoPrivateKey, privacyMode, algorithmIdentifier);
 
             return report;

@@ -28,7 +28,7 @@ namespace Pelranex.ICPBravo.country.br.icpbrasil
         }
 
         public BrCertificate(X509Certificate2 certificate, BravoCertificateRepository repository = null, bool loadPrivateKey = false)
-        : base(certificate, repository, false)
+        : base(certificate, repository, loadPrivateKey)
         {
             validateCertificateType();
         }
@@ -130,7 +130,7 @@ namespace Pelranex.ICPBravo.country.br.icpbrasil
                 {
                     string value = item.GetString();
 
-                    System.Text.RegularExpressions.Regex emailregex = new System.Text.RegularExpressions.Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+                    System.Text.RegularExpressions.Regex emailregex = new System.Text.RegularExpressions.Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
 
                     if (emailregex.Match(value).Success)
                     {

@@ -34,7 +34,7 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12.safeBags
             Asn1Sequence bagValue = (Asn1Sequence)newBc._safeBag.BagValue;
             Org.BouncyCastle.Asn1.DerObjectIdentifier crlId = DerObjectIdentifier.GetInstance(bagValue[0]);
             newBc.CrlId = Pelranex.ICPBravo.util.BravoOidBase.GetBravoOid(crlId);
-            newBc.Crl = BravoCrl.GetInstance(((Asn1OctetString)bagValue[1]).GetOctets());
+            newBc.Crl = BravoCrl.GetInstance(Asn1OctetString.GetInstance((Asn1TaggedObject)bagValue[1], true).GetOctets());
 
             return newBc;
         }

@@ -106,7 +106,7 @@ namespace Pelranex.ICPBravo.src.ades.cades
             if (contentInfo.Content == null)
                 return null;
 
-            return contentInfo.Content.GetEncoded();
+            return Asn1OctetString.GetInstance(contentInfo.Content).GetOctets();
         }
 
         private List<BravoOid> decodeDigestAlgorithm(Asn1Set digestAlgorithmsSet)
@@ -126,6 +126,9 @@ namespace Pelranex.ICPBravo.src.ades.cades
         private BravoCertificateRepository decodeCertificates(Asn1Set certificatesSet)
         {
             BravoCertificateRepository certificateChain = new BravoCertificateRepository();
+
+            if (certificatesSet == null)
+                return certificateChain;
 
             var enumeratorCerts = certificatesSet.GetEnumerator();
             while (enumeratorCerts.MoveNext())

@@ -12,7 +12,7 @@ namespace Pelranex.ICPBravo.country.br.pelranex
 
         #region Constructor
         public PelranexBrCertificate(System.Security.Cryptography.X509Certificates.X509Certificate2 certificate, BravoCertificateRepository repository = null, bool loadPrivateKey = false)
-            : base(certificate, repository, false)
+            : base(certificate, repository, loadPrivateKey)
         {
             ParseExtensions();
         }

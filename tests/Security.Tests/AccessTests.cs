@@ -238,6 +238,7 @@ namespace Security.Tests
                 Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Pelranex\ICPBravoAccess.IE").SetValue("Version", "3.1");
                 Assert.Equal((int)InstalationStatus.INSTALLED, (int)Content(Check("IE", new { ieMinSupportedVersion = "3.0" }))["instalationStatus"]);
                 Assert.Equal((int)InstalationStatus.NATIVE_OUTDATED, (int)Content(Check("IE", new { ieMinSupportedVersion = "3.2" }))["instalationStatus"]);
+                Assert.Equal((int)InstalationStatus.INSTALLED, (int)Content(Check("IE", new { }))["instalationStatus"]);
             }
             finally
             {
@@ -263,6 +264,10 @@ namespace Security.Tests
             byte[] signature = Api.Instance.SignHash(hash, _store.Plain.Thumbprint, "2.16.840.1.101.3.4.2.1");
 
             Assert.Contains("Verified OK", OpensslVerify(_store.Plain, "sha256", data, signature));
+            // sem certificado, sem chave ou sem suporte a assinatura: nada é assinado
+            Assert.Null(Api.Instance.SignHash(hash, "0000", null));
+            Assert.Null(Api.Instance.SignHash(hash, _store.NoKey.Thumbprint, null));
+            Assert.Null(Api.Instance.SignHash(hash, _store.NoSignature.Thumbprint, null));
         }
     }
 }

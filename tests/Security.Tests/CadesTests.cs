@@ -6,6 +6,7 @@ using System.Text;
 using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.Esf;
 using Org.BouncyCastle.Asn1.Pkcs;
+using Org.BouncyCastle.Asn1.Cms;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Cms;
 using Org.BouncyCastle.Crypto;
@@ -156,6 +157,23 @@ namespace Security.Tests
             AssertValid(ReadAndValidate(package));
         }
 
+        // Atributos de referências (cada um, uma SEQUENCE de referências) e content-hints sem descrição.
+        [Fact]
+        public void ReferenceAndContentHintAttributes_ReadTheirStandardForm()
+        {
+            var certIds = new DerSequence(new OtherCertID(new OtherHash(new byte[20])), new OtherCertID(new OtherHash(new byte[] { 1 }.Concat(new byte[19]).ToArray())));
+            var crlId = new CrlOcspRef(new CrlListID(new CrlValidatedID(new OtherHash(new byte[20]))), null, null);
+            var revocationRefs = new DerSequence(crlId, crlId, crlId);
+            Assert.Equal(2, new CompleteCertificateRefsAttribute(new Attribute(PkcsObjectIdentifiers.IdAAEtsCertificateRefs, new DerSet(certIds))).Size);
+            Assert.Equal(2, new AttributeCertificateRefsAttribute(new Attribute(BravoOidBase.AttributeCertificateRefs.Oid, new DerSet(certIds))).Size);
+            Assert.Equal(3, new CompleteRevocationRefsAttribute(new Attribute(PkcsObjectIdentifiers.IdAAEtsRevocationRefs, new DerSet(revocationRefs))).Size);
+            Assert.Equal(3, new AttributeRevocationRefsAttribute(new Attribute(BravoOidBase.AttributeRevocationRefs.Oid, new DerSet(revocationRefs))).Size);
+
+            var hints = new ContentHintAttribute(new Attribute(PkcsObjectIdentifiers.IdAAContentHint, new DerSet(new Org.BouncyCastle.Asn1.Ess.ContentHints(CmsObjectIdentifiers.Data))));
+            Assert.Equal("1.2.840.113549.1.7.1", hints.ContentType.Id);
+            Assert.Null(hints.ContentDescription);
+        }
+
         private static AdRBPolicy AdRb(string version)
         {
             switch (version)
@@ -227,6 +245,8 @@ namespace Security.Tests
             Assert.True(SignerOf(package).SignerID.SubjectKeyIdentifier != null);
 
             AssertValid(ReadAndValidate(package));
+            // sem o campo certificates: o assinante não é encontrado
+            Assert.Contains(ReadAndValidate(OpensslSignature("-cades -nosmimecap -nocerts")).Errors, e => e.Message == "Signer not found" && e.Operation == Operation.ObjectNotFound);
 
             var data = new BravoSignedData();
             data.Attached = true;

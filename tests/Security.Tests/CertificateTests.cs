@@ -133,6 +133,38 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void IssuesIpAddressUserNoticeAndPolicyConstraintsInTheirStandardForm()
+        {
+            var notice = new Org.BouncyCastle.Asn1.X509.UserNotice(new NoticeReference("ICP-Brasil", new[] { 1 }), "Aviso ao titular");
+            var names = Chain.Names("fulano@exemplo.com.br");
+            names.GenerateIpAddress("127.0.0.1");
+            var certificate = Chain.EndEntity(names: names, skip: BravoOidBase.CertificatePolicies.Id, extra: g =>
+            {
+                g.AddPolicyConstraints(0, 1);
+                g.AddCertificatePolicies(new List<BravoPolicyInformation> { new BravoPolicyInformation(new BravoOid("2.16.76.1.2.1.5"),
+                    new List<BravoPolicyQualifierInfo> { new BravoPolicyQualifierInfo(new BravoOid("1.3.6.1.5.5.7.2.2"), notice.ToAsn1Object()) }) });
+            });
+            string text = TestSupport.Run("openssl", "x509 -noout -text -in " + TestSupport.PemCertificate(certificate));
+            foreach (string expected in new[] { "IP Address:127.0.0.1", "Require Explicit Policy:0, Inhibit Policy Mapping:1", "Explicit Text: Aviso ao titular" })
+            {
+                Assert.Contains(expected, text);
+            }
+
+            var qualifier = certificate.ExtensionManager.GetCertificatePolicies().PolicyInformation.PolicyQualifier.Qualifier;
+            Assert.Equal(notice.GetDerEncoded(), qualifier.GetDerEncoded());
+            var constraints = Pelranex.ICPBravo.cert.extensions.BravoPolicyConstraints.GetInstance(
+                X509CertificateStructure.GetInstance(certificate.Encoded).TbsCertificate.Extensions.GetExtension(X509Extensions.PolicyConstraints), X509Extensions.PolicyConstraints);
+            Assert.Equal(0, constraints.RequireExplicitPolicy);
+            Assert.Equal(1, constraints.InhibitPolicyMapping);
+
+            // escrever o nome não o altera, nem perde o atributo que não tem símbolo
+            var subject = new BravoName(new X509Name("C=BR, O=ICP-Brasil, 2.5.4.97=Identificador, CN=Fulano"));
+            byte[] encoded = subject.GetDerEncoded();
+            Assert.Equal("C=BR,O=ICP-Brasil,CN=Fulano", subject.Name(false).ToString());
+            Assert.Equal(encoded, subject.GetDerEncoded());
+        }
+
+        [Fact]
         public void IssuesWithRsaCryptoServiceProvider()
         {
             using (var rsa = new RSACryptoServiceProvider(1024))
@@ -257,6 +289,20 @@ namespace Security.Tests
             var orphan = Chain.EndEntity().Validate(DateTimeOffset.Now, null, false, Chain.Trusted(Chain.Root));
             Assert.Equal(new[] { Operation.IssuerNotFound, Operation.IssuerNotFound }, orphan.Errors.Select(e => e.Operation).ToArray());
             Assert.Contains("CN=AC Teste", orphan.Errors[0].Message);
+            Assert.Contains("não foi encontrado", Chain.EndEntity().CompleteAndValidateCertificateChain(Chain.Trusted(Chain.Root)).Warnings.Single().Message);
+
+            // raiz autoassinada com outra chave e o identificador de chave da raiz confiável
+            var generator = new X509V3CertificateGenerator();
+            generator.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.One);
+            generator.SetIssuerDN(new X509Name("CN=Raiz Teste, O=ICP-Brasil, C=BR"));
+            generator.SetSubjectDN(new X509Name("CN=Raiz Teste, O=ICP-Brasil, C=BR"));
+            generator.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+            generator.SetNotAfter(DateTime.UtcNow.AddDays(1));
+            generator.SetPublicKey(otherKeys.Public);
+            generator.AddExtension(X509Extensions.SubjectKeyIdentifier, false, new SubjectKeyIdentifier(Chain.Root.SubjectKeyIdentifier));
+            generator.AddExtension(X509Extensions.BasicConstraints, true, new BasicConstraints(true));
+            var fakeRoot = new BravoCertificate(generator.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory("SHA256WITHRSA", otherKeys.Private)).GetEncoded());
+            Assert.Equal(Operation.RootNotTrusted, fakeRoot.Validate(DateTimeOffset.Now, null, false, Chain.Trusted(Chain.Root)).Errors.Single().Operation);
 
             var forged = TestSupport.Issue("CN=Falso, O=ICP-Brasil, C=BR", Chain.EndKeys, Chain.Inter, otherKeys.Private);
             var forgedReport = forged.Validate(DateTimeOffset.Now, null, false, Chain.Trusted(Chain.Root, Chain.Inter));
@@ -288,6 +334,7 @@ namespace Security.Tests
 
             byte[] encrypted = reader.Crypto.Encrypt(data);
             Assert.Equal(data, certificate.Crypto.Decrypt(encrypted));
+            Assert.Equal(data, ((RSACryptoServiceProvider)Org.BouncyCastle.Security.DotNetUtilities.ToRSA((Org.BouncyCastle.Crypto.Parameters.RsaPrivateCrtKeyParameters)Chain.EndKeys.Private)).Decrypt(encrypted, true));
 
             var essCertId = certificate.EssCertID();
             Assert.Equal(new SHA1Managed().ComputeHash(certificate.Encoded), essCertId.GetCertHash());

@@ -138,7 +138,7 @@ namespace Security.Tests
         /// <summary>
         /// CRL da AC (ou da chave dada) válida de thisUpdate a nextUpdate, que revoga os números de série dados em <see cref="Revoked"/>.
         /// </summary>
-        private static byte[] Crl(DateTime thisUpdate, DateTime nextUpdate, long number = 7, AsymmetricCipherKeyPair keys = null, params BigInteger[] revoked)
+        private static byte[] Crl(DateTime thisUpdate, DateTime nextUpdate, long number = 7, AsymmetricCipherKeyPair keys = null, string algorithm = "SHA256WITHRSA", params BigInteger[] revoked)
         {
             keys = keys ?? CaKeys;
             var generator = new X509V2CrlGenerator();
@@ -152,12 +152,12 @@ namespace Security.Tests
             generator.AddExtension(X509Extensions.AuthorityKeyIdentifier, false,
                 new AuthorityKeyIdentifier(SubjectPublicKeyInfoFactory.CreateSubjectPublicKeyInfo(keys.Public)));
             generator.AddExtension(X509Extensions.CrlNumber, false, new CrlNumber(BigInteger.ValueOf(number)));
-            return generator.Generate(new Asn1SignatureFactory("SHA256WITHRSA", keys.Private)).GetEncoded();
+            return generator.Generate(new Asn1SignatureFactory(algorithm, keys.Private)).GetEncoded();
         }
 
         private static byte[] ValidCrl(params BigInteger[] revoked)
         {
-            return Crl(Now.AddDays(-1), Now.AddDays(6), 7, null, revoked);
+            return Crl(Now.AddDays(-1), Now.AddDays(6), 7, null, "SHA256WITHRSA", revoked);
         }
 
         private static byte[] ExpiredCrl()
@@ -256,6 +256,8 @@ namespace Security.Tests
                 var chain = certificate.CrlChain();
                 Assert.Equal(encoded, chain.Single().Encoded);
                 Assert.Empty(Ca.CrlChain());
+                // emissor não resolvido: só a CRL do próprio certificado
+                Assert.Equal(encoded, EndEntity("Sem Emissor", server.Url("ac.crl")).CrlChain().Single().Encoded);
             }
         }
 
@@ -324,6 +326,8 @@ namespace Security.Tests
             Assert.True(crl.CheckSignature(Ca).IsValid);
             // a mesma AC, lida só dos bytes (chave pública)
             Assert.True(crl.CheckSignature(BravoCertificate.GetInstance(Ca.Encoded)).IsValid);
+            // CRL assinada com outro resumo que o do certificado da AC
+            Assert.True(BravoCrl.GetInstance(Crl(Now.AddDays(-1), Now.AddDays(6), 7, null, "SHA1WITHRSA")).CheckSignature(Ca).IsValid);
 
             var other = TestSupport.Issue("CN=AC Outra, O=ICP-Brasil, C=BR", OtherKeys, isCa: true, keyUsage: KeyUsage.KeyCertSign | KeyUsage.CrlSign);
             Assert.Equal(Operation.InvalidSignature, crl.CheckSignature(other).Errors.Single().Operation);

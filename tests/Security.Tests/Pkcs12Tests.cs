@@ -5,15 +5,23 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.RegularExpressions;
+using Org.BouncyCastle.Asn1;
+using Org.BouncyCastle.Asn1.Pkcs;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.Math;
 using Org.BouncyCastle.OpenSsl;
+using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.Security;
+using Org.BouncyCastle.X509;
 using Pelranex.ICPBravo.cert;
+using Pelranex.ICPBravo.cert.structure;
 using Pelranex.ICPBravo.pkcs.pkcs12;
 using Pelranex.ICPBravo.pkcs.pkcs12.integrity;
+using Pelranex.ICPBravo.pkcs.pkcs12.safeBags;
+using Pelranex.ICPBravo.util;
 using Pelranex.ICPBravo.util.validation;
 using Xunit;
 
@@ -52,14 +60,14 @@ namespace Security.Tests
         }
 
         /// <summary>
-        /// PFX com senha: a chave (BouncyCastle ou RSACryptoServiceProvider) num conteúdo sem cifra, os certificados no modo pedido.
+        /// PFX com senha: a chave (BouncyCastle ou RSACryptoServiceProvider) num conteúdo sem cifra (ou no modo pedido), os certificados no modo pedido.
         /// </summary>
-        public static byte[] Make(BravoCertificate certificate, object key, PrivacyMode certificatePrivacy, bool chain)
+        public static byte[] Make(BravoCertificate certificate, object key, PrivacyMode certificatePrivacy, bool chain, PrivacyMode keyPrivacy = PrivacyMode.None)
         {
             var generator = BravoPkcs12Generator.GetInstance(IntegrityMode.Password, Password);
             var keyReport = key is RSACryptoServiceProvider rsa
-                ? generator.AddPkcs8ShroudedKeyBag(rsa, PrivacyMode.None)
-                : generator.AddPkcs8ShroudedKeyBag((AsymmetricKeyParameter)key, PrivacyMode.None);
+                ? generator.AddPkcs8ShroudedKeyBag(rsa, keyPrivacy)
+                : generator.AddPkcs8ShroudedKeyBag((AsymmetricKeyParameter)key, keyPrivacy);
             Assert.True(keyReport.IsValid, keyReport.ToString());
             var certReport = generator.AddCertBag(certificate, certificatePrivacy, chain);
             Assert.True(certReport.IsValid, certReport.ToString());
@@ -88,11 +96,12 @@ namespace Security.Tests
             Assert.Contains(report.Errors, e => e.ReportType == ReportType.Pkcs12 && e.Operation == Operation.InvalidPassword);
         }
 
-        // Job 1: certificados cifrados sem a cadeia com chave BouncyCastle; sem cifra, com a cadeia, com RSACryptoServiceProvider.
+        // Job 1: certificados cifrados sem a cadeia com chave BouncyCastle; sem cifra, com a cadeia, com RSACryptoServiceProvider; a chave também cifrada.
         [Theory]
-        [InlineData(PrivacyMode.Password, false, false)]
-        [InlineData(PrivacyMode.None, true, true)]
-        public void MakePfx_OpensslX509Certificate2AndCertmgrReadIt(PrivacyMode certificatePrivacy, bool chain, bool rsaCsp)
+        [InlineData(PrivacyMode.Password, false, false, PrivacyMode.None)]
+        [InlineData(PrivacyMode.None, true, true, PrivacyMode.None)]
+        [InlineData(PrivacyMode.Password, false, false, PrivacyMode.Password)]
+        public void MakePfx_OpensslX509Certificate2AndCertmgrReadIt(PrivacyMode certificatePrivacy, bool chain, bool rsaCsp, PrivacyMode keyPrivacy)
         {
             var keys = TestSupport.NewKeyPair();
             var leaf = _f.NewLeaf(keys);
@@ -103,8 +112,9 @@ namespace Security.Tests
                 rsa.ImportParameters(DotNetUtilities.ToRSAParameters((RsaPrivateCrtKeyParameters)keys.Private));
                 key = rsa;
             }
-            byte[] pfx = Pkcs12Fixture.Make(leaf, key, certificatePrivacy, chain);
+            byte[] pfx = Pkcs12Fixture.Make(leaf, key, certificatePrivacy, chain, keyPrivacy);
             string file = TestSupport.TempFile("made.pfx", pfx);
+            Assert.Equal(keys.Private, BravoPkcs12.GetInstance(pfx, Password).GetPrivateKey(Password));
 
             // openssl confere o MAC com a senha, decifra a chave e os certificados.
             string pem = TestSupport.Run("openssl", "pkcs12 -legacy -nodes -passin pass:" + Password + " -in " + file);
@@ -138,6 +148,38 @@ namespace Security.Tests
             generator = BravoPkcs12Generator.GetInstance(IntegrityMode.Password, Password);
             report = generator.AddPkcs8ShroudedKeyBag((AsymmetricKeyParameter)null, PrivacyMode.None);
             Assert.Contains(report.Errors, e => e.Operation == Operation.PrivateKeyNotFound);
+            // chave que não é RSA, ou objeto que não é chave
+            Assert.Contains(generator.AddPkcs8ShroudedKeyBag(new DSACryptoServiceProvider(), PrivacyMode.None).Errors, e => e.Operation == Operation.PrivateKeyNotFound);
+            Assert.Contains(generator.AddPkcs8ShroudedKeyBag((object)"chave", PrivacyMode.None).Errors, e => e.Operation == Operation.PrivateKeyNotFound);
+            Assert.False(BravoPkcs12Generator.GetInstance(IntegrityMode.Password).AddPkcs8ShroudedKeyBag((object)_f.Keys.Private, PrivacyMode.None).IsValid);
+        }
+
+        // Sacos que o openssl não grava: chave sem cifra (KeyBag), CRL (CrlBag) e chave cifrada com o algoritmo padrão.
+        [Fact]
+        public void ReadSafeContents_KeyBagCrlBagAndDefaultShroudedKeyBag()
+        {
+            var crlGenerator = new X509V2CrlGenerator();
+            crlGenerator.SetIssuerDN(new X509CertificateParser().ReadCertificate(_f.Ca.Encoded).SubjectDN);
+            crlGenerator.SetThisUpdate(DateTime.UtcNow);
+            crlGenerator.SetNextUpdate(DateTime.UtcNow.AddDays(1));
+            crlGenerator.AddExtension(X509Extensions.CrlNumber, false, new CrlNumber(BigInteger.One));
+            byte[] crl = crlGenerator.Generate(new Asn1SignatureFactory("SHA256WITHRSA", _f.CaKeys.Private)).GetEncoded();
+            byte[] keyInfo = PrivateKeyInfoFactory.CreatePrivateKeyInfo(_f.Keys.Private).GetDerEncoded();
+            var shrouded = new BravoPkcs8ShroudedKeyBag(Password, keyInfo);
+
+            var contents = BravoSafeContents.GetInstance((Asn1Sequence)Asn1Object.FromByteArray(new DerSequence(
+                new SafeBag(PkcsObjectIdentifiers.KeyBag, Asn1Object.FromByteArray(keyInfo)),
+                new SafeBag(PkcsObjectIdentifiers.CrlBag, new DerSequence(PkcsObjectIdentifiers.X509Crl, new DerTaggedObject(0, new DerOctetString(crl)))),
+                shrouded.SafeBag).GetEncoded()));
+            var rsa = (RSA)contents.BravoKeyBags.Single().PrivateKey;
+            Assert.Equal(Modulus(_f.Keys.Public), new BigInteger(1, rsa.ExportParameters(false).Modulus));
+            Assert.Equal(crl, contents.BravoCrlBags.Single().Crl.Encoded);
+            Assert.Equal(_f.Keys.Private, contents.BravoPkcs8ShroudedKeyBags.Single().DecodeRsaPrivateKey(Password));
+
+            // identificador só com o algoritmo: parâmetros NULL, lido de volta com a estrutura
+            var sha1 = new BravoAlgorithmIdentifier(BravoOidBase.Sha1);
+            Assert.Equal(DerNull.Instance, sha1.AlgorithmIdentifier.Parameters);
+            Assert.Equal(sha1.AlgorithmIdentifier, BravoAlgorithmIdentifier.GetInstance((Asn1Sequence)Asn1Object.FromByteArray(sha1.AlgorithmIdentifier.GetEncoded())).AlgorithmIdentifier);
         }
 
         // Job 2: o PFX da biblioteca (bytes, com a cadeia) e o do openssl (base64).
@@ -173,6 +215,8 @@ namespace Security.Tests
         {
             var pkcs12 = BravoPkcs12.GetInstance(out BravoValidationReport report, _f.LibraryPfx);
             Assert.True(report.IsValid);
+            // o conteúdo sem cifra (a chave) já se lê sem senha
+            Assert.Single(BravoPkcs12.GetInstance(_f.LibraryPfx).AuthenticatedSafe.GetSafeContents().BravoPkcs8ShroudedKeyBags);
             Assert.Contains(report.Infos, i => i.Operation == Operation.MissingAuthElement);
             Assert.Null(pkcs12.GetCertificate());
             pkcs12.GetPrivateKey(out report);

@@ -157,7 +157,6 @@ namespace Pelranex.ICPBravo.cert.structure.asn1
         }
       }
 
-      orderedList.AddRange(_atributeAndTypeValues.Where(c => !orderedList.Contains(c)));
       _atributeAndTypeValues.Clear();
       _atributeAndTypeValues = orderedList;
     }

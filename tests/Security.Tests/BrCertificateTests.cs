@@ -47,6 +47,13 @@ namespace Security.Tests
             Assert.True(report.IsValid, report.ErroSimpleReports());
             Assert.Equal(3, report.Warnings.Count(w => w.Operation == Operation.ExtensionAditional));
             Assert.True(certificate.IsIcpBrasil());
+
+            // com a chave privada pedida ao X509Certificate2; e-mail com domínio de topo longo
+            var endEntity = Chain.EndEntity(names: Chain.Names("fulano@exemplo.online", ("2.16.76.1.3.1", Chain.PessoaFisica())));
+            var withKey = new X509Certificate2(TestSupport.Pfx(endEntity, Chain.EndKeys.Private, "senha"), "senha");
+            Assert.True(new BrCertificate(withKey, null, true).Crypto.HasPrivateKey());
+            Assert.True(new PelranexBrCertificate(withKey, null, true).Crypto.HasPrivateKey());
+            Assert.Equal("fulano@exemplo.online", new BrCertificate(withKey).Email);
         }
 
         [Fact]

@@ -258,6 +258,9 @@ namespace Security.Tests
                 Assert.Empty(Ca.CrlChain());
                 // emissor não resolvido: só a CRL do próprio certificado
                 Assert.Equal(encoded, EndEntity("Sem Emissor", server.Url("ac.crl")).CrlChain().Single().Encoded);
+                // sem pontos de distribuição, ou com a CRL fora do ar: lista vazia
+                Assert.Empty(EndEntity("Sem Pontos").CrlChain());
+                Assert.Empty(EndEntity("Fora do Ar", LoopbackServer.ClosedUrl("ac.crl")).CrlChain());
             }
         }
 

@@ -553,7 +553,7 @@ namespace Pelranex.ICPBravo.cert
 
         public virtual List<BravoCrl> CrlChain()
         {
-            List<BravoCrl> crls = null;
+            List<BravoCrl> crls = new List<BravoCrl>();
             if (IsAutoSign())
             {
                 crls = new List<BravoCrl>();
@@ -565,7 +565,10 @@ namespace Pelranex.ICPBravo.cert
                 {
                     var downloadCrl = BravoCrl.GetCrlFromDownload(distributionPoints, DateTimeOffset.Now, null, null);
                     crls = IssuerCertificate?.CrlChain() ?? new List<BravoCrl>();
-                    crls.Add(downloadCrl);
+                    if (downloadCrl != null)
+                    {
+                        crls.Add(downloadCrl);
+                    }
                 }
             }
             return crls;

@@ -82,28 +82,24 @@ namespace ICPBravoAccess.Windows.Common.core
       List<BravoCertificate> localList = sysRepo.Certificates;
       localList.Sort((x, y) => x.SubjectName.CompareTo(y.SubjectName));
       logger.Trace("Certificados carregados do repositório");
-      using (List<BravoCertificate>.Enumerator enumerator = localList.GetEnumerator())
+      foreach (BravoCertificate cert in localList)
       {
-        while (enumerator.MoveNext())
+        if (checkCertType)
         {
-          BravoCertificate cert = enumerator.Current;
-          if (checkCertType)
+          try
           {
-            try
+            BrCertificate brCertificate = cert.TryParse<BrCertificate>();
+            if (brCertificate != null && brCertificate.IsIcpBrasil(false))
             {
-              BrCertificate brCertificate = cert.TryParse<BrCertificate>();
-              if (brCertificate != null && brCertificate.IsIcpBrasil(false))
-              {
-                certificates.Add(((BravoCertificate) brCertificate).Thumbprint, (BravoCertificate) brCertificate);
-                continue;
-              }
+              certificates.Add(brCertificate.Thumbprint, brCertificate);
+              continue;
             }
-            catch (Exception)
-            { }            
           }
-          
-          certificates.Add(cert.Thumbprint, cert);
+          catch (Exception)
+          { }            
         }
+        
+        certificates.Add(cert.Thumbprint, cert);
       }
       return certificates;
     }
@@ -391,11 +387,11 @@ namespace ICPBravoAccess.Windows.Common.core
       //Caso tenha sido encontrado e seja possível de ser exportado
       if (certificate?.HasPrivateKey == true && certificate.Crypto.IsExportable())
       {
-        RSACryptoServiceProvider rsaKeyInfoKey = certificate.Crypto.Key as RSACryptoServiceProvider;
+        RSACryptoServiceProvider rsaKey = certificate.Crypto.Key as RSACryptoServiceProvider;
         return new ExportableCertificateData()
         {
           certificate = Convert.ToBase64String(certificate.Encoded),
-          key = rsaKeyInfoKey.ToXmlString(true)
+          key = rsaKey.ToXmlString(true)
         };
       }
       else

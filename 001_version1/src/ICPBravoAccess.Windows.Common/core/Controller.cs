@@ -131,14 +131,14 @@ namespace ICPBravoAccess.Windows.Common.core
                 return validation;
             }
 
-            string[] globalRegex = { "file", "localhost", "127.0.0.1", extension, chrome_prod, chrome_homol, firefox_prod };
+            string[] exemptDomains = { "file", "localhost", "127.0.0.1", extension, chrome_prod, chrome_homol, firefox_prod };
 
             if (licensee.Equals(extension))
             {
                 isExtension = true;
             }
 
-            foreach (string host in globalRegex)
+            foreach (string host in exemptDomains)
             {
                 if (licensee.Equals(host))
                 {

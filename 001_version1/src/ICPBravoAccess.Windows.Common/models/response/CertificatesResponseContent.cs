@@ -11,19 +11,16 @@ namespace ICPBravoAccess.Windows.Common.models.response
     public CertificatesResponseContent(Dictionary<string, BravoCertificate> certDictionary)
     {
       certificates = new List<CertificatesInfo>();
-      using (var enumerator = certDictionary.GetEnumerator())
+      foreach (BravoCertificate certificate in certDictionary.Values)
       {
-        while (enumerator.MoveNext())
+        //O certificado é um certificado do ICP Brasil
+        if (certificate is BrCertificate)
         {
-          //O certificado é um certificado do ICP Brasil
-          if (enumerator.Current.Value is BrCertificate)
-          {
-            certificates.Add((CertificatesInfo) new ICPBrasilCertificatesInfo(enumerator.Current.Value as BrCertificate));
-          }
-          else
-          {
-            certificates.Add(new CertificatesInfo(enumerator.Current.Value));
-          }
+          certificates.Add(new ICPBrasilCertificatesInfo(certificate as BrCertificate));
+        }
+        else
+        {
+          certificates.Add(new CertificatesInfo(certificate));
         }
       }
     }

@@ -118,14 +118,14 @@ namespace Pelranex.ICPBravo.ades
         {
             var vr = new BravoValidationReport();
 
-            var oids = SignedAttributes.FindAll(c => !GetMustSigned().Contains(c._attributeOid) && !GetOptionalSigned().Contains(c._attributeOid));
+            var notAllowed = SignedAttributes.FindAll(c => !GetMustSigned().Contains(c._attributeOid) && !GetOptionalSigned().Contains(c._attributeOid));
 
-            oids.ForEach(c => vr.AddError(new BravoValidationItem(ReportType.Policy, Operation.AttributeNowAllowed, string.Format("Attr {0} não permitido em {1}", c._attributeOid, this.policyOid?.Info))));
+            notAllowed.ForEach(c => vr.AddError(new BravoValidationItem(ReportType.Policy, Operation.AttributeNowAllowed, string.Format("Attr {0} não permitido em {1}", c._attributeOid, this.policyOid?.Info))));
 
             GetMustSigned().FindAll(c => !SignedAttributes.Exists(d => d._attributeOid == c)).ForEach(c => vr.AddError(new BravoValidationItem(ReportType.Policy, Operation.AttributeNotFound, string.Format("Attr {0} obrigatório para a politica {1}", c.Id, this.policyOid?.Info))));
 
-            oids = UnsignedAttributes.FindAll(c => !GetMustUnsigned().Contains(c._attributeOid) && !GetOptionalUnsigned().Contains(c._attributeOid));
-            oids.ForEach(c => vr.AddError(new BravoValidationItem(ReportType.Policy, Operation.AttributeNowAllowed, string.Format("Attr {0} não permitido em {1}", c._attributeOid, this.policyOid?.Info))));
+            notAllowed = UnsignedAttributes.FindAll(c => !GetMustUnsigned().Contains(c._attributeOid) && !GetOptionalUnsigned().Contains(c._attributeOid));
+            notAllowed.ForEach(c => vr.AddError(new BravoValidationItem(ReportType.Policy, Operation.AttributeNowAllowed, string.Format("Attr {0} não permitido em {1}", c._attributeOid, this.policyOid?.Info))));
 
             GetMustUnsigned().FindAll(c => !UnsignedAttributes.Exists(d => d._attributeOid == c)).ForEach(
                 c => vr.AddError(new BravoValidationItem(ReportType.Policy, Operation.AttributeNotFound, string.Format("Attr {0} obrigatório para a politica {1}", c.Id, this.policyOid?.Info))));

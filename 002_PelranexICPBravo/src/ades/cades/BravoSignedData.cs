@@ -218,9 +218,8 @@ namespace Pelranex.ICPBravo.src.ades.cades
                 return null;
             }
 
-            SignedData signedData = new SignedData(digestAlgorithms, encapsulatedContent,
+            return new SignedData(digestAlgorithms, encapsulatedContent,
                             certificates, crls, signerInfoSet);
-            return signedData;
         }
 
         private Asn1Set genDigestAlgorithm()
@@ -229,8 +228,7 @@ namespace Pelranex.ICPBravo.src.ades.cades
 
             foreach(var signer in _signerInfos)
             {
-                var ain = new AlgorithmIdentifier(signer.SelectDigestAlgorithm().Oid);
-                vector.Add(ain);
+                vector.Add(new AlgorithmIdentifier(signer.SelectDigestAlgorithm().Oid));
             }
             return new DerSet(vector);
         }
@@ -314,8 +312,7 @@ namespace Pelranex.ICPBravo.src.ades.cades
 
             foreach (var signer in _signerInfos)
             {
-                var report = new BravoValidationReport();
-                SignerInfo si = signer.GenSignerInfo(_content, out report);
+                SignerInfo si = signer.GenSignerInfo(_content, out BravoValidationReport report);
                 if (report.IsValid)
                 {
                     vector.Add(si);

@@ -146,7 +146,7 @@ namespace Pelranex.ICPBravo.ades.cades
         private byte[] Sign(byte[] content, BravoValidationReport validationReport)
         {
             this.Policy.Certificate = this.Signer;
-            byte[] mustSigned = this.Policy.GenSignedAttributes(content, new DigestManager(SelectDigestAlgorithm()), this.Signer);
+            byte[] signedAttributes = this.Policy.GenSignedAttributes(content, new DigestManager(SelectDigestAlgorithm()), this.Signer);
 
             if (this.Signature==null)
             {
@@ -165,11 +165,11 @@ namespace Pelranex.ICPBravo.ades.cades
 
                 if (validationReport.IsValid)
                 {
-                    this.Signature = this.Signer.Crypto.Sign(mustSigned, null);
+                    this.Signature = this.Signer.Crypto.Sign(signedAttributes, null);
                 }
             }
 
-            if (!this.Signer.Crypto.Verify(mustSigned, this.Signature, (BravoOid)null).IsValid)
+            if (!this.Signer.Crypto.Verify(signedAttributes, this.Signature, null).IsValid)
             {
                 validationReport.AddError(new BravoValidationItem(ReportType.Signature, Operation.InvalidSignature, "Assinatura não correspondente."));
             }
@@ -179,17 +179,17 @@ namespace Pelranex.ICPBravo.ades.cades
         public SignerInfo GenSignerInfo(byte[] content, out BravoValidationReport validationReport)
         {
             validationReport = new BravoValidationReport();
-            byte[] tbs = Sign(content, validationReport);
-            if (tbs != null)
+            byte[] signature = Sign(content, validationReport);
+            if (signature != null)
             {
                 SignerIdentifier sigId = this.genSignerIdentifier();
                 AlgorithmIdentifier sigDigestAlg = this.genDigestAlgorithmIdentifier();
-                Asn1Set sigedAttr = this.Policy.EncodeSignedAttributes();
+                Asn1Set signedAttr = this.Policy.EncodeSignedAttributes();
                 AlgorithmIdentifier sigAlg = this.genSignatureAlgorithm();
-                Asn1OctetString signatureOs = this.genSignatureValue(tbs);
+                Asn1OctetString signatureOs = this.genSignatureValue(signature);
                 this.Policy.GenUnsignedAttributes();
-                Asn1Set unsigedAttr = this.Policy.EncodeUnsignedAttributes();
-                return new SignerInfo(sigId, sigDigestAlg, sigedAttr, sigAlg, signatureOs, unsigedAttr);
+                Asn1Set unsignedAttr = this.Policy.EncodeUnsignedAttributes();
+                return new SignerInfo(sigId, sigDigestAlg, signedAttr, sigAlg, signatureOs, unsignedAttr);
             }
             return null;
         }
@@ -220,7 +220,6 @@ namespace Pelranex.ICPBravo.ades.cades
 
         public DateTimeOffset GetSigningTime()
         {
-            SignaturePolicyAttribute timestmp = this.Policy.GetUnsignedAttributeById(BravoOidBase.SignatureTimestampToken);
             SignaturePolicyAttribute sigTime = this.Policy.GetSignedAttributeById(BravoOidBase.SigningTime);
 			if(sigTime!=null)
             {
@@ -246,7 +245,7 @@ namespace Pelranex.ICPBravo.ades.cades
 
             this.validationReport.MergeWith(this.Policy.VerifyAttributes());
 
-            this.validationReport.MergeWith(Signer.Crypto.Verify(Policy.GetEncodedSignedAttributes(), Signature, (BravoOid)null));
+            this.validationReport.MergeWith(Signer.Crypto.Verify(Policy.GetEncodedSignedAttributes(), Signature, null));
 
             return this.validationReport;
         }

@@ -23,7 +23,7 @@ namespace Pelranex.ICPBravo.ades.cades.attributes
         }
 
         public CertificateValuesAttribute(List<BravoCertificate> certificates)
-            : base((Attribute)null, Oid)
+            : base(null, Oid)
         {
             Asn1EncodableVector vv = new Asn1EncodableVector();
             foreach (BravoCertificate cert in certificates )

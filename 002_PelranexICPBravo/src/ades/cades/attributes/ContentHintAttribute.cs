@@ -36,7 +36,7 @@ namespace Pelranex.ICPBravo.ades.cades.attributes
         }
 
         private ContentHintAttribute(DerObjectIdentifier type, DerUtf8String description)
-            : base((Attribute)null, Oid)
+            : base(null, Oid)
         {
             _contentDescription = description;
             ContentType = BravoOidBase.GetBravoOid(type);

@@ -19,7 +19,7 @@ namespace Pelranex.ICPBravo.ades.cades.attributes
         }
 
         public DocumentDescriptionAttribute(string name)
-            :base((Attribute)null, Oid)
+            :base(null, Oid)
         {
             DocumentDescription = name;
         }

@@ -19,7 +19,7 @@ namespace Pelranex.ICPBravo.ades.cades.attributes
         }
 
         public FriendlyNameAttribute(string name)
-            :base((Attribute)null, Oid)
+            :base(null, Oid)
         {
             FriendlyName = name;
         }

@@ -21,7 +21,7 @@ namespace Pelranex.ICPBravo.ades.cades.attributes
         }
 
         public SignerLocationAttribute(string countryName = "", string localityName= "", List<string> postalAddress = null)
-            : base((Attribute)null, Oid)
+            : base(null, Oid)
         {
             Asn1EncodableVector vv = new Asn1EncodableVector();
             if (postalAddress != null)

@@ -18,32 +18,32 @@ namespace Pelranex.ICPBravo.ades.cades.policy
 	{
 		public override List<BravoOid> GetMustSigned()
 		{
-			List<BravoOid> validaOnList = new List<BravoOid>();
+			List<BravoOid> mustSigned = new List<BravoOid>();
 			switch(this.Purpose)
 			{
 				case SignaturePurpose.ForSignature:
-					validaOnList.Add(BravoOidBase.ContentType);
-					validaOnList.Add(BravoOidBase.MessageDigest);
-					validaOnList.Add(BravoOidBase.SigningCertificateV2);
+					mustSigned.Add(BravoOidBase.ContentType);
+					mustSigned.Add(BravoOidBase.MessageDigest);
+					mustSigned.Add(BravoOidBase.SigningCertificateV2);
 					break;
 			}
-			return validaOnList;
+			return mustSigned;
 		}
 		
 		public override List<BravoOid> GetOptionalSigned()
 		{
-			List<BravoOid> validaOnList = new List<BravoOid>();
+			List<BravoOid> optionalSigned = new List<BravoOid>();
 			switch(this.Purpose)
 			{
 				case SignaturePurpose.ForSignature:
-					validaOnList.Add(BravoOidBase.SigningTime);
-					validaOnList.Add(BravoOidBase.ContentHints);
-					validaOnList.Add(BravoOidBase.SignerLocation);
-					validaOnList.Add(BravoOidBase.SignerAttributes);
-					validaOnList.Add(BravoOidBase.ContentTimeStamp);
+					optionalSigned.Add(BravoOidBase.SigningTime);
+					optionalSigned.Add(BravoOidBase.ContentHints);
+					optionalSigned.Add(BravoOidBase.SignerLocation);
+					optionalSigned.Add(BravoOidBase.SignerAttributes);
+					optionalSigned.Add(BravoOidBase.ContentTimeStamp);
 					break;
 			}
-			return validaOnList;        
+			return optionalSigned;        
 		}
         
         
@@ -62,25 +62,25 @@ namespace Pelranex.ICPBravo.ades.cades.policy
 
 		public override List<BravoOid> GetMustUnsigned()
 		{
-			List<BravoOid> validaOnList = new List<BravoOid>();
+			List<BravoOid> mustUnsigned = new List<BravoOid>();
 			switch(this.Purpose)
 			{
 				case SignaturePurpose.ForSignature:
 					break;
 			}
-			return validaOnList;
+			return mustUnsigned;
 		}
 
 		public override List<BravoOid> GetOptionalUnsigned()
 		{
-			List<BravoOid> validaOnList = new List<BravoOid>();
+			List<BravoOid> optionalUnsigned = new List<BravoOid>();
 			switch(this.Purpose)
 			{
 				case SignaturePurpose.ForSignature:
-					validaOnList.Add(BravoOidBase.CounterSignature);
+					optionalUnsigned.Add(BravoOidBase.CounterSignature);
 					break;
 			}
-			return validaOnList;
+			return optionalUnsigned;
 		}
 
 		public override byte[] GenUnsignedAttributes()

@@ -15,7 +15,7 @@ namespace Pelranex.ICPBravo.country.br.icpbrasil.policies.cades {
       return BravoOidBase.SigningCertificate;
     }
 
-    public override SignaturePolicyAttribute GenProperSigningCertificate(BravoCertificate certicate) {
+    public override SignaturePolicyAttribute GenProperSigningCertificate(BravoCertificate certificate) {
       return new SigningCertificateAttribute(Certificate);
     }
 

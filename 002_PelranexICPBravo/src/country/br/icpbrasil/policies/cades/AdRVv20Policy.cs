@@ -24,7 +24,7 @@ namespace Pelranex.ICPBravo.country.br.icpbrasil.policies.cades
         /// <summary>
         /// Gera os atributos signed properties
         /// </summary>
-        public override SignaturePolicyAttribute GenProperSigningCertificate(BravoCertificate certicate)
+        public override SignaturePolicyAttribute GenProperSigningCertificate(BravoCertificate certificate)
         {
             return new SigningCertificateAttribute(Certificate);
         }

@@ -41,7 +41,7 @@ namespace Pelranex.ICPBravo.country.br.icpbrasil.policies.pades.pades_Policies
 
         /// <summary>
         ///     Configura los datos de la localización física del signatorio.
-        ///     Los datos son almacenados en formato SantuarioDirectoryString.  Este atributo es opcional.
+        ///     Los datos son almacenados en formato DirectoryString.  Este atributo es opcional.
         /// </summary>
         /// <param name="countryName">(C) - País</param>
         /// <param name="localityName">(L) - Localidad o ciudad</param>

@@ -16,7 +16,7 @@ namespace Pelranex.ICPBravo.repository
         }
         public List<BravoCertificate> GetCertificatesBySubjectPart(string subject)
         {
-            return (from cert in Certificates where cert.SubjectName.ToLower().Contains(subject.ToLower().ToLower()) select cert).ToList();
+            return (from cert in Certificates where cert.SubjectName.ToLower().Contains(subject.ToLower()) select cert).ToList();
         }
         public BravoCertificate GetCertificateBySerialNumber(BigInteger serialNumber)
         {

@@ -34,9 +34,8 @@ namespace Pelranex.ICPBravo.repository
                     }
                     Certificates.Add(bravoCertificate);
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    string exception = e.Message;
                 }
             }
             _store.Close();

@@ -28,7 +28,7 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
             foreach (ContentInfo contentInfo in _authenticatedSafe.GetContentInfo())
             {
 
-                switch (BravoOidBase.GetBravoOid(contentInfo.ContentType.Id).Id)
+                switch (contentInfo.ContentType.Id)
                 {
 
                     case "1.2.840.113549.1.7.1":

@@ -65,8 +65,7 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
 
         protected AuthenticatedSafe EncodeAuthenticatedSafe()
         {
-            AuthenticatedSafe authSafe = new AuthenticatedSafe(new DerSequence(contentInfos));
-            return authSafe;
+            return new AuthenticatedSafe(new DerSequence(contentInfos));
         }
 
 
@@ -97,8 +96,8 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
                 return report;
             }
 
-            byte[] privateKeyFactory = PrivateKeyInfoFactory.CreatePrivateKeyInfo(privateKey).ToAsn1Object().GetDerEncoded();
-            AddPkcs8ShroudedKeyBag(privateKeyFactory, privacyMode, algorithmIdentifier);
+            byte[] encodedPrivateKey = PrivateKeyInfoFactory.CreatePrivateKeyInfo(privateKey).ToAsn1Object().GetDerEncoded();
+            AddPkcs8ShroudedKeyBag(encodedPrivateKey, privacyMode, algorithmIdentifier);
 
             return report;
         }
@@ -115,8 +114,8 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
                 return report;
             }
 
-            byte[] bravoPrivateKey = new BravoPrivateKeyFactory().SerializePrivateKey((System.Security.Cryptography.RSA)privateKey);
-            AddPkcs8ShroudedKeyBag(bravoPrivateKey, privacyMode, algorithmIdentifier);
+            byte[] encodedPrivateKey = new BravoPrivateKeyFactory().SerializePrivateKey((System.Security.Cryptography.RSA)privateKey);
+            AddPkcs8ShroudedKeyBag(encodedPrivateKey, privacyMode, algorithmIdentifier);
 
             return report;
         }

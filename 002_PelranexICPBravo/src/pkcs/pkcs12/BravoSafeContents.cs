@@ -152,8 +152,7 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
             {
                 asn1WriteableVector.Add(sb);
             }
-            DerSequence generatedAsn1Sequence = new DerSequence(asn1WriteableVector);
-            return generatedAsn1Sequence;
+            return new DerSequence(asn1WriteableVector);
         }
 
         /// <summary>
@@ -165,8 +164,7 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
         {
             Asn1EncodableVector asn1WriteableVector = new Asn1EncodableVector();
             asn1WriteableVector.Add(safeBag);
-            DerSequence generatedAsn1Sequence = new DerSequence(asn1WriteableVector);
-            return generatedAsn1Sequence;
+            return new DerSequence(asn1WriteableVector);
         }
 
         /// <summary>
@@ -176,8 +174,7 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
         /// <returns></returns>
         private ContentInfo EncodeNotEncryptedPrivMode(DerSequence safeContents)
         {
-            DerOctetString  ss = new DerOctetString(safeContents);
-            return new ContentInfo(BravoOidBase.CmsData.Oid, ss);
+            return new ContentInfo(BravoOidBase.CmsData.Oid, new DerOctetString(safeContents));
         }
 
         /// <summary>
@@ -226,7 +223,7 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
             while (seqEnum.MoveNext())
             {
                 Asn1Sequence asn1Current = (Asn1Sequence)seqEnum.Current;
-                var seqId = BravoOidBase.GetBravoOid(DerObjectIdentifier.GetInstance(asn1Current[0].ToAsn1Object())).Id;
+                var seqId = DerObjectIdentifier.GetInstance(asn1Current[0].ToAsn1Object()).Id;
                 switch (seqId)
                 {
                     case "1.2.840.113549.1.12.10.1.1":

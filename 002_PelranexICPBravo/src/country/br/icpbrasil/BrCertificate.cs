@@ -502,9 +502,9 @@ namespace Pelranex.ICPBravo.country.br.icpbrasil
         {
             BravoValidationReport vr = new BravoValidationReport();
 
-            string validString = SubjectDn.Name(false).ToString();
+            string subjectDn = SubjectDn.Name(false).ToString();
 
-            if (!validString.Contains("ICP-Brasil") || !validString.Contains("BR"))
+            if (!subjectDn.Contains("ICP-Brasil") || !subjectDn.Contains("BR"))
             {
                 vr.AddError(new BravoValidationItem(ReportType.Certificate, Operation.Invalid, "O Distinguished Name do certificado não está de acordo com as especificações da ICP-Brasil"));
             }

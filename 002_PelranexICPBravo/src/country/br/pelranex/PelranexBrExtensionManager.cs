@@ -25,10 +25,10 @@ namespace Pelranex.ICPBravo.country.br.pelranex
             }
         }
 
-        public PelranexBrExtensionManager(BravoExtensionManager extension)
+        public PelranexBrExtensionManager(BravoExtensionManager extensionManager)
             : base()
         {
-            DecodeOtherNamesExtensions(extension.GetSubjectAltName().GeneralNames.GetOtherNames());
+            DecodeOtherNamesExtensions(extensionManager.GetSubjectAltName().GeneralNames.GetOtherNames());
         }
     }
 }

@@ -1,7 +1,7 @@
 using System.Text;
 using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.Pkcs;
-using Pelranex.ICPBravo.src.pkcs.pkcs12.decoder;   // Os tipos Decoder ainda est?o nessa Bravo.
+using Pelranex.ICPBravo.src.pkcs.pkcs12.decoder;
 
 
 

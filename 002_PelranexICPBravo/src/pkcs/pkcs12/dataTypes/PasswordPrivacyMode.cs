@@ -1,7 +1,7 @@
 using System;
 using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.Cms;
-using Pelranex.ICPBravo.src.pkcs.pkcs12.decoder;   // Os tipos Decoder ainda est?o nessa Bravo.
+using Pelranex.ICPBravo.src.pkcs.pkcs12.decoder;
 using Pelranex.ICPBravo.security;
 
 

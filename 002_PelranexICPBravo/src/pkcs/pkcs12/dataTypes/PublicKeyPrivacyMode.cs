@@ -1,5 +1,5 @@
 using Org.BouncyCastle.Asn1;
-using Pelranex.ICPBravo.src.pkcs.pkcs12.decoder;   // Os tipos Decoder ainda est?o nessa Bravo.
+using Pelranex.ICPBravo.src.pkcs.pkcs12.decoder;
 using Pelranex.ICPBravo.security;
 
 

@@ -44,12 +44,12 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12.integrity
 
         public override ContentInfo GenAuthSafe()
         {
-            var encounter = EncodeAuthenticatedSafe();
-            return new ContentInfo(BravoOidBase.CmsData.Oid, new DerOctetString(encounter));
+            var authenticatedSafe = EncodeAuthenticatedSafe();
+            return new ContentInfo(BravoOidBase.CmsData.Oid, new DerOctetString(authenticatedSafe));
         }
 
         /// <summary>
-        /// Gera o Mac Data recebendo a senha da chave privada e a seque?ncia padr?o que estar? em "Data" no Pfx
+        /// Gera o Mac Data recebendo a senha da chave privada e a sequência padrão que estará em "Data" no Pfx
         /// </summary>
         /// <param name="_encryptionPassword">Senha da chave privativa</param>
         /// <param name="toDigest">Content da Sequence )s</param>

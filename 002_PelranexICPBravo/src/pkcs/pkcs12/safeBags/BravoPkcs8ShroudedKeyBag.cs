@@ -116,27 +116,27 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12.safeBags
                 var privateKeyP = PrivateKeyFactory.CreateKey(cipher.DoFinal(PrivateKeyData));
 
                 // for DSA 
-                var rsaParams = privateKeyP as DsaPrivateKeyParameters;
-                if (rsaParams != null)
+                var dsaKey = privateKeyP as DsaPrivateKeyParameters;
+                if (dsaKey != null)
                 {
-                    var p = rsaParams.Parameters;
+                    var p = dsaKey.Parameters;
 
                     DSAParameters dsaParams = default(DSAParameters);
                     dsaParams.G = p.G.ToByteArrayUnsigned();
                     dsaParams.P = p.P.ToByteArrayUnsigned();
                     dsaParams.Q = p.Q.ToByteArrayUnsigned();
-                    dsaParams.X = rsaParams.X.ToByteArrayUnsigned();
-                    dsaParams.Y = p.G.ModPow(rsaParams.X, p.P).ToByteArrayUnsigned();
+                    dsaParams.X = dsaKey.X.ToByteArrayUnsigned();
+                    dsaParams.Y = p.G.ModPow(dsaKey.X, p.P).ToByteArrayUnsigned();
                     if (p.ValidationParameters != null)
                     {
                         dsaParams.Counter = p.ValidationParameters.Counter;
                         dsaParams.Seed = p.ValidationParameters.GetSeed();
                     }
 
-                    var rsaCsp = new DSACryptoServiceProvider();
-                    rsaCsp.ImportParameters(dsaParams);
+                    var dsaCsp = new DSACryptoServiceProvider();
+                    dsaCsp.ImportParameters(dsaParams);
 
-                    return rsaCsp;
+                    return dsaCsp;
                 }
             }
             return null;

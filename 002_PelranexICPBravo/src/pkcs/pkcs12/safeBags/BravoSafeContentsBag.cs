@@ -5,7 +5,7 @@ using Pelranex.ICPBravo.pkcs.pkcs12;
 namespace Pelranex.ICPBravo.pkcs.pkcs12.safeBags
 {
     /// <summary>
-    /// For more info, select RFC1760
+    /// For more info, select RFC 7292
     /// </summary>
     public class BravoSafeContentsBag : BravoSafeBag
     {

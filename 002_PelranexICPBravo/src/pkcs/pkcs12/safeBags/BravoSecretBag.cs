@@ -9,8 +9,8 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12.safeBags
         /// <summary>
         /// These are the secret types defined in NIST Special Publiction 800-32, most probably
         /// not relevant for Legal Acts.
-        /// From RFC1760:
-        ///     safeContents-id = 1.2.840.113549.1.12.10.1.2
+        /// From RFC 7292:
+        ///     safeContents-id = 1.2.840.113549.1.12.10.1.6
         ///     secretBag-id = 1.2.840.113549.1.12.10.1.5
         /// </summary>
         public BravoOid SecretType { get; private set; }
@@ -25,9 +25,9 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12.safeBags
             var retorno = new BravoSecretBag { _safeBag = new SafeBag(sequence) };
 
             var s = (Asn1Sequence)retorno._safeBag.BagValue;
-            var secret = DerObjectIdentifier.GetInstance(s[0]);
+            var secretType = DerObjectIdentifier.GetInstance(s[0]);
 
-            retorno.SecretType = BravoOidBase.GetBravoOid(secret);
+            retorno.SecretType = BravoOidBase.GetBravoOid(secretType);
             retorno.SecretBytes = s[1].GetEncoded();
 
             return retorno;

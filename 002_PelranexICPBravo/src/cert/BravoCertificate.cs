@@ -286,7 +286,7 @@ namespace Pelranex.ICPBravo.cert
         {
             get
             {
-                return (DateTimeOffset)_x509CertStructure.EndDate.ToDateTime();
+                return _x509CertStructure.EndDate.ToDateTime();
             }
         }
 
@@ -294,7 +294,7 @@ namespace Pelranex.ICPBravo.cert
         {
             get
             {
-                return (DateTimeOffset)_x509CertStructure.StartDate.ToDateTime();
+                return _x509CertStructure.StartDate.ToDateTime();
             }
         }
 
@@ -912,11 +912,7 @@ namespace Pelranex.ICPBravo.cert
 
         public BravoValidationReport VerifyIssuedCertificate(BravoCertificate certificate)
         {
-            var verificationResult = new BravoValidationReport();
-
-            var data = certificate.TbsCertificate.GetDerEncoded();
-            verificationResult = this.VerifySignature(data, certificate.Signature);
-            return verificationResult;
+            return this.VerifySignature(certificate.TbsCertificate.GetDerEncoded(), certificate.Signature);
         }
     }
 }

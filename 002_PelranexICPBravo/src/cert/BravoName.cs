@@ -36,9 +36,9 @@ namespace Pelranex.ICPBravo.cert
             return null;
         }
 
-        public BravoName(RelativeDistinguishedName RelativeDistinguishedName)
+        public BravoName(RelativeDistinguishedName relativeDistinguishedName)
         {
-            AddObject(RelativeDistinguishedName);
+            AddObject(relativeDistinguishedName);
         }
 
         public BravoName() { }

@@ -60,16 +60,16 @@ namespace Pelranex.ICPBravo.src.cert.algorithms
 
         public override byte[] Decrypt(byte[] toDecrypt, bool fOAEP = true)
         {
-            IAsymmetricBlockCipher pkc1 = fOAEP ? (IAsymmetricBlockCipher)new OaepEncoding(new RsaEngine()) : new Pkcs1Encoding(new RsaEngine());
-            pkc1.Init(false, Key);
-            return pkc1.ProcessBlock(toDecrypt, 0, toDecrypt.Length);
+            IAsymmetricBlockCipher cipher = fOAEP ? (IAsymmetricBlockCipher)new OaepEncoding(new RsaEngine()) : new Pkcs1Encoding(new RsaEngine());
+            cipher.Init(false, Key);
+            return cipher.ProcessBlock(toDecrypt, 0, toDecrypt.Length);
         }
 
         public override byte[] Encrypt(byte[] toEncrypt, bool fOAEP = true)
         {
-            IAsymmetricBlockCipher pkc1 = fOAEP ? (IAsymmetricBlockCipher)new OaepEncoding(new RsaEngine()) : new Pkcs1Encoding(new RsaEngine());
-            pkc1.Init(true, Key);
-            return pkc1.ProcessBlock(toEncrypt, 0, toEncrypt.Length);
+            IAsymmetricBlockCipher cipher = fOAEP ? (IAsymmetricBlockCipher)new OaepEncoding(new RsaEngine()) : new Pkcs1Encoding(new RsaEngine());
+            cipher.Init(true, Key);
+            return cipher.ProcessBlock(toEncrypt, 0, toEncrypt.Length);
         }
 
         public override bool HasPrivateKey()
@@ -101,8 +101,8 @@ namespace Pelranex.ICPBravo.src.cert.algorithms
             if (HasPrivateKey())
             {
                 RsaPrivateCrtKeyParameters key = (RsaPrivateCrtKeyParameters)Key;
-                RsaKeyParameters Pkey = new RsaKeyParameters(false, key.Modulus, key.PublicExponent);
-                return DotNetUtilities.ToRSAParameters(Pkey);
+                RsaKeyParameters publicKey = new RsaKeyParameters(false, key.Modulus, key.PublicExponent);
+                return DotNetUtilities.ToRSAParameters(publicKey);
             }
             return DotNetUtilities.ToRSAParameters((RsaKeyParameters)Key);
         }
@@ -114,15 +114,15 @@ namespace Pelranex.ICPBravo.src.cert.algorithms
                 throw new Exception("PrivateKey not found!");
             }
 
-            string bvSignAlgorithm = SignAlgorithm != null ?
+            string signatureAlgorithmName = SignAlgorithm != null ?
                 SignatureAlgorithmParser(SignAlgorithm).Info : SignatureAlgorithm.Info;
 
-            if (bvSignAlgorithm == null)
+            if (signatureAlgorithmName == null)
             {
                 throw new Exception("Invalid Signature Algorithm");
             }
        
-            ISigner sig = SignerUtilities.GetSigner(bvSignAlgorithm);
+            ISigner sig = SignerUtilities.GetSigner(signatureAlgorithmName);
             sig.Init(true, Key);
             sig.BlockUpdate(toSign, 0, toSign.Length);
             return sig.GenerateSignature();

@@ -19,7 +19,7 @@ namespace Pelranex.ICPBravo.cert.crl
     public class BravoCrl
     {
         private CertificateList _crlStruct;
-        private CrlEntry[] _crlEntry;
+        private CrlEntry[] _crlEntries;
 
         private BravoAuthorityKeyIdentifier _bravoAuthorityKeyIdentifier;
         private BravoCrlNumber _bravoCrlNumber;
@@ -59,7 +59,7 @@ namespace Pelranex.ICPBravo.cert.crl
         /// <returns></returns>
         public static BravoCrl GetInstance(CertificateList certificateList)
         {
-            var bravoCrl = new BravoCrl {_crlStruct = certificateList, _crlEntry = certificateList.GetRevokedCertificates()};
+            var bravoCrl = new BravoCrl {_crlStruct = certificateList, _crlEntries = certificateList.GetRevokedCertificates()};
 
             var extensionManager = BravoExtensionManager.GetInstance(certificateList.TbsCertList.Extensions);
             bravoCrl._bravoAuthorityKeyIdentifier = extensionManager.GetAuthorityKeyIdentifier();
@@ -78,12 +78,12 @@ namespace Pelranex.ICPBravo.cert.crl
         /// <returns></returns>
         public static BravoCrl GetCrlFromDownload(string[] distributionPoints, DateTimeOffset dateReference, BravoProxyConfig proxy = null, string gateway = null)
         {
-            foreach (var ocspUrl in distributionPoints)
+            foreach (var crlUrl in distributionPoints)
             {
                 var bravoWebUtil = new BravoWebUtil();
                 try
                 {
-                    var bravoCrl = GetInstance(bravoWebUtil.LoadDataFromUrl(ocspUrl, gateway, proxy));
+                    var bravoCrl = GetInstance(bravoWebUtil.LoadDataFromUrl(crlUrl, gateway, proxy));
 
                     if (bravoCrl.IsValid(dateReference).IsValid)
                     {
@@ -158,7 +158,7 @@ namespace Pelranex.ICPBravo.cert.crl
             var report = new BravoValidationReport();
             if (!certificate.IsAutoSign())
             {
-                foreach (var crlEntry in _crlEntry)
+                foreach (var crlEntry in _crlEntries)
                 {
                     if (crlEntry.UserCertificate.Value.Equals(certificate.SeriaNumber) &&
                         date.CompareTo(crlEntry.RevocationDate.ToDateTime()) > 0)

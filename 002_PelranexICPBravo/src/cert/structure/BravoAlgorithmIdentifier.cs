@@ -46,10 +46,10 @@ namespace Pelranex.ICPBravo.cert.structure
 
             if ((alg.Parameters != null) && !(alg.Parameters is Asn1Null))
             {
-                Asn1Sequence den = (Asn1Sequence)alg.Parameters;
+                Asn1Sequence parameters = (Asn1Sequence)alg.Parameters;
 
-                bravoAlgorithmIdentifier.Salt = ((Asn1OctetString)den[0]).GetOctets();
-                bravoAlgorithmIdentifier.IterationCount = ((DerInteger)den[1]).Value.IntValue;
+                bravoAlgorithmIdentifier.Salt = ((Asn1OctetString)parameters[0]).GetOctets();
+                bravoAlgorithmIdentifier.IterationCount = ((DerInteger)parameters[1]).Value.IntValue;
             }
 
             return bravoAlgorithmIdentifier;

@@ -30,12 +30,12 @@ namespace Pelranex.ICPBravo.cert.structure
             switch (DistributionPointName.PointType)
             {
                 case Org.BouncyCastle.Asn1.X509.DistributionPointName.FullName:
-                    DerIA5String uniURi =
+                    DerIA5String uri =
                         (from a in DistributionPointName.FullName.GetUniformResourceIdentifiers()
                             select a).First();
-                    if (uniURi != null)
+                    if (uri != null)
                     {
-                        return uniURi.GetString();
+                        return uri.GetString();
                     }
                     break;
                 case Org.BouncyCastle.Asn1.X509.DistributionPointName.NameRelativeToCrlIssuer:
@@ -79,15 +79,15 @@ namespace Pelranex.ICPBravo.cert.structure
         /// </summary>
         /// <param name="distributionPointName"></param>
         /// <param name="reasons"></param>
-        /// <param name="crlIsser"></param>
-        public BravoDistributionPoint(BravoDistributionPointName distributionPointName = null, BravoReasonFlags reasons = null, BravoGeneralNames crlIsser = null)
+        /// <param name="crlIssuer"></param>
+        public BravoDistributionPoint(BravoDistributionPointName distributionPointName = null, BravoReasonFlags reasons = null, BravoGeneralNames crlIssuer = null)
         {
             DistributionPointName = distributionPointName;
             Reasons = reasons;
-            CrlIssuer = crlIsser;
+            CrlIssuer = crlIssuer;
             _distributionPoint = new DistributionPoint(HasDistributionPointName ? 
                         distributionPointName.GetStructure : null, HasReasons ? 
-                        reasons.GetStructure : null, HasCrlIssuer ? crlIsser.GetStructure() : null);
+                        reasons.GetStructure : null, HasCrlIssuer ? crlIssuer.GetStructure() : null);
         }
 
         public bool HasDistributionPointName

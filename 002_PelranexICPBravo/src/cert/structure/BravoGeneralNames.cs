@@ -25,7 +25,7 @@ namespace Pelranex.ICPBravo.cert.structure{
     public List<OtherName> GetOtherNames(){
       var result = new List<OtherName>();
       foreach (BravoGeneralName generalName in _bravoGeneralNames){
-        if (generalName.Tag == 0){
+        if (generalName.Tag == GeneralName.OtherName){
           result.Add(OtherName.GetInstance(generalName.DecodeName()));
         }
       }
@@ -33,12 +33,12 @@ namespace Pelranex.ICPBravo.cert.structure{
     }
 
     public List<DerIA5String> GetUniformResourceIdentifiers(){
-      return _bravoGeneralNames.Where(generalName => generalName.Tag == 6).Select(
+      return _bravoGeneralNames.Where(generalName => generalName.Tag == GeneralName.UniformResourceIdentifier).Select(
         generalName => DerIA5String.GetInstance(generalName.DecodeName())).ToList();
     }
 
     public List<DerIA5String> GetRfc822Name(){
-      return _bravoGeneralNames.Where(generalName => generalName.Tag == 1).Select(
+      return _bravoGeneralNames.Where(generalName => generalName.Tag == GeneralName.Rfc822Name).Select(
         generalName => DerIA5String.GetInstance(generalName.DecodeName())).ToList();
     }
 
@@ -56,19 +56,19 @@ namespace Pelranex.ICPBravo.cert.structure{
 
     public void GenerateOtherName(DerObjectIdentifier oid, Asn1Encodable value){
       OtherName otherName = new OtherName(oid, value);
-      BravoGeneralName generalName = new BravoGeneralName(0, otherName.ToAsn1Object());
+      BravoGeneralName generalName = new BravoGeneralName(GeneralName.OtherName, otherName.ToAsn1Object());
       _bravoGeneralNames.Add(generalName);
     }
 
     public void GenerateRfc822Name(string name){
       DerIA5String alternativeName = new DerIA5String(name);
-      BravoGeneralName generalName = new BravoGeneralName(1, alternativeName);
+      BravoGeneralName generalName = new BravoGeneralName(GeneralName.Rfc822Name, alternativeName);
       _bravoGeneralNames.Add(generalName);
     }
 
     public void GenerateDnsName(string name){
       DerIA5String alternativeName = new DerIA5String(name);
-      BravoGeneralName generalName = new BravoGeneralName(2, alternativeName);
+      BravoGeneralName generalName = new BravoGeneralName(GeneralName.DnsName, alternativeName);
       _bravoGeneralNames.Add(generalName);
     }
 
@@ -83,13 +83,13 @@ namespace Pelranex.ICPBravo.cert.structure{
 
     public void GenerateUniformResourceIdentifier(string name){
       DerIA5String alternativeName = new DerIA5String(name);
-      BravoGeneralName generalName = new BravoGeneralName(6, alternativeName);
+      BravoGeneralName generalName = new BravoGeneralName(GeneralName.UniformResourceIdentifier, alternativeName);
       _bravoGeneralNames.Add(generalName);
     }
 
     public void GenerateIpAddress(byte[] address){
       DerOctetString alternativeName = new DerOctetString(address);
-      BravoGeneralName generalName = new BravoGeneralName(7, alternativeName);
+      BravoGeneralName generalName = new BravoGeneralName(GeneralName.IPAddress, alternativeName);
       _bravoGeneralNames.Add(generalName);
     }
 
@@ -100,7 +100,7 @@ namespace Pelranex.ICPBravo.cert.structure{
 
     public void GenerateRegisteredID(BravoOid oid){
       DerObjectIdentifier alternativeName = oid.Oid;
-      BravoGeneralName generalName = new BravoGeneralName(8, alternativeName);
+      BravoGeneralName generalName = new BravoGeneralName(GeneralName.RegisteredID, alternativeName);
       _bravoGeneralNames.Add(generalName);
     }
 

@@ -73,9 +73,9 @@ namespace Pelranex.ICPBravo.cert.structure
             _noticeReference = new NoticeReference(organization.GetString, noticeNumbers);
             NoticeNumbers = new List<DerInteger>();
 
-            foreach (var _object in noticeNumbers)
+            foreach (var noticeNumber in noticeNumbers)
             {
-                NoticeNumbers.Add(new DerInteger((int) _object));
+                NoticeNumbers.Add(new DerInteger((int) noticeNumber));
             }
             Organization = organization;
         }

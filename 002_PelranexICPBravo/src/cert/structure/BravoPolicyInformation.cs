@@ -46,14 +46,14 @@ namespace Pelranex.ICPBravo.cert.structure
 
             if (bravoPolicyInformation._policyInformation.PolicyQualifiers != null)
             {
-                var p = policyInformationObj.PolicyQualifiers.GetEnumerator();
-                while (p.MoveNext())
+                var qualifiers = policyInformationObj.PolicyQualifiers.GetEnumerator();
+                while (qualifiers.MoveNext())
                 {
-                    var anAsn1ceobj = p.Current;
-                    if (anAsn1ceobj is Asn1Sequence)
+                    var qualifier = qualifiers.Current;
+                    if (qualifier is Asn1Sequence)
                     {
                         BravoPolicyQualifierInfo bravoPolicyQualifierInfo =
-                        BravoPolicyQualifierInfo.GetInstance(anAsn1ceobj);
+                        BravoPolicyQualifierInfo.GetInstance(qualifier);
                         bravoPolicyInformation.PolicyQualifiers.Add(bravoPolicyQualifierInfo);
                     }
                 }
@@ -69,9 +69,9 @@ namespace Pelranex.ICPBravo.cert.structure
         public BravoPolicyInformation(BravoOid oid, List<BravoPolicyQualifierInfo> policyQualifierInfoList)
         {
             Asn1EncodableVector seq = new Asn1EncodableVector();
-            foreach (var a in policyQualifierInfoList)
+            foreach (var policyQualifierInfo in policyQualifierInfoList)
             {
-                seq.Add(a.GetStructure);
+                seq.Add(policyQualifierInfo.GetStructure);
             }
 
             _policyInformation = new PolicyInformation(oid.Oid, new DerSequence(seq));

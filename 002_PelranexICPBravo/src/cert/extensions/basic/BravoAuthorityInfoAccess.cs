@@ -8,21 +8,21 @@ namespace Pelranex.ICPBravo.cert.extensions
 {
     public class BravoAuthorityInfoAccess : BravoX509Extension
     {  
-        private readonly IList<BravoAccessDescription> _bravoAccessDescription = new List<BravoAccessDescription>();
+        private readonly IList<BravoAccessDescription> _accessDescriptions = new List<BravoAccessDescription>();
 
-        public IList<BravoAccessDescription> AccessDescription { get { return _bravoAccessDescription; } }
+        public IList<BravoAccessDescription> AccessDescription { get { return _accessDescriptions; } }
 
         public static BravoAuthorityInfoAccess GetInstance(X509Extension extension, DerObjectIdentifier extnId)
         {
             BravoAuthorityInfoAccess bravoX509Extension = new BravoAuthorityInfoAccess(extension, extnId);
 
-            var Aia = (Asn1Sequence)bravoX509Extension.GetExtensionValue();
+            var aia = (Asn1Sequence)bravoX509Extension.GetExtensionValue();
 
-            foreach (var ad  in Aia)
+            foreach (var ad  in aia)
             {
                 if (ad is Asn1Sequence)
                 {
-                    bravoX509Extension._bravoAccessDescription.Add(BravoAccessDescription.GetInstance((Asn1Object)ad));
+                    bravoX509Extension._accessDescriptions.Add(BravoAccessDescription.GetInstance((Asn1Object)ad));
                 }
             }
 

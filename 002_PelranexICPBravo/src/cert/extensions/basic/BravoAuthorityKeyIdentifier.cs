@@ -17,7 +17,7 @@ namespace Pelranex.ICPBravo.cert.extensions
     public class BravoAuthorityKeyIdentifier : BravoX509Extension
     {
         private AuthorityKeyIdentifier _authorityKeyIdentifier = null;
-        private BravoGeneralNames _authoritCertIssuer = null;
+        private BravoGeneralNames _authorityCertIssuer = null;
         public byte[] KeyIdentifier {
             get { return this._authorityKeyIdentifier.GetKeyIdentifier(); }
         }
@@ -27,7 +27,7 @@ namespace Pelranex.ICPBravo.cert.extensions
         }
         public BravoGeneralNames AuthorityCertIssuer
         {
-            get { return this._authoritCertIssuer; }
+            get { return this._authorityCertIssuer; }
         }
         public BigInteger CertificateSerialNumber
         {
@@ -41,7 +41,7 @@ namespace Pelranex.ICPBravo.cert.extensions
             bravoX509Extension._authorityKeyIdentifier = AuthorityKeyIdentifier.GetInstance(bravoX509Extension.GetExtensionValue());
             if (bravoX509Extension._authorityKeyIdentifier.AuthorityCertIssuer != null)
             {
-                bravoX509Extension._authoritCertIssuer = BravoGeneralNames.GetInstance(bravoX509Extension._authorityKeyIdentifier.AuthorityCertIssuer);
+                bravoX509Extension._authorityCertIssuer = BravoGeneralNames.GetInstance(bravoX509Extension._authorityKeyIdentifier.AuthorityCertIssuer);
             }
 
             return bravoX509Extension;
@@ -60,7 +60,7 @@ namespace Pelranex.ICPBravo.cert.extensions
             _authorityKeyIdentifier = new AuthorityKeyIdentifier(subjectPublicKeyInfo);
             if (_authorityKeyIdentifier.AuthorityCertIssuer != null)
             {
-                _authoritCertIssuer= BravoGeneralNames.GetInstance(_authorityKeyIdentifier.AuthorityCertIssuer);
+                _authorityCertIssuer= BravoGeneralNames.GetInstance(_authorityKeyIdentifier.AuthorityCertIssuer);
             }
 
         }
@@ -76,7 +76,7 @@ namespace Pelranex.ICPBravo.cert.extensions
             _authorityKeyIdentifier = new AuthorityKeyIdentifier(subjectPublicKeyInfo);
             if (_authorityKeyIdentifier.AuthorityCertIssuer != null)
             {
-                _authoritCertIssuer = BravoGeneralNames.GetInstance(_authorityKeyIdentifier.AuthorityCertIssuer);
+                _authorityCertIssuer = BravoGeneralNames.GetInstance(_authorityKeyIdentifier.AuthorityCertIssuer);
             }
 
         }

@@ -17,16 +17,16 @@ namespace Pelranex.ICPBravo.cert.extensions
         {
             BravoCertificatePolicies bravoX509Extension = new BravoCertificatePolicies(extension, extnId);
 
-            var obj = bravoX509Extension.GetExtensionValue() as Asn1Sequence;
+            var policies = bravoX509Extension.GetExtensionValue() as Asn1Sequence;
 
 
-            if (obj != null)
+            if (policies != null)
             {
-                foreach (var item in obj)
+                foreach (var item in policies)
                 {
-                    var policyInformations = BravoPolicyInformation.GetInstance(item);
+                    var policyInformation = BravoPolicyInformation.GetInstance(item);
 
-                    bravoX509Extension._policyInformations.Add(policyInformations);
+                    bravoX509Extension._policyInformations.Add(policyInformation);
                 }
             }
 
@@ -44,14 +44,14 @@ namespace Pelranex.ICPBravo.cert.extensions
         public Asn1Sequence EncodedExtension()
         {
 
-            Asn1EncodableVector derSequence = new Asn1EncodableVector();
+            Asn1EncodableVector vector = new Asn1EncodableVector();
 
             foreach (BravoPolicyInformation policyInformation in _policyInformations)
             {
-                derSequence.Add(policyInformation.GetStructure);
+                vector.Add(policyInformation.GetStructure);
             }
 
-            return new DerSequence(derSequence);
+            return new DerSequence(vector);
         }
         #endregion
     }

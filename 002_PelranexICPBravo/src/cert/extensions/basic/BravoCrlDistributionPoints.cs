@@ -34,16 +34,16 @@ namespace Pelranex.ICPBravo.cert.extensions
 
         public BravoCrlDistributionPoints( List<BravoDistributionPoint> bravoDistributionPoints)
         {
-            Asn1EncodableVector derSequence = new Asn1EncodableVector();
+            Asn1EncodableVector vector = new Asn1EncodableVector();
             foreach (BravoDistributionPoint distributionPoint in bravoDistributionPoints)
             {
                 _distributionPoints.Add(distributionPoint);
 
-                derSequence.Add(distributionPoint.GetStructure);
+                vector.Add(distributionPoint.GetStructure);
 
             }
 
-            _crlDistPoint = CrlDistPoint.GetInstance(new DerSequence(derSequence));
+            _crlDistPoint = CrlDistPoint.GetInstance(new DerSequence(vector));
         }
 
         public CrlDistPoint EncodedExtension

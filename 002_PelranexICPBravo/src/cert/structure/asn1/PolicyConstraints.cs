@@ -46,14 +46,14 @@ namespace Pelranex.ICPBravo.cert.structure.asn1{
       int? requireExplicitPolicy = null,
       int? inhibitPolicyMapping = null){
       if (requireExplicitPolicy.HasValue){
-        var bytes = new DerInteger(requireExplicitPolicy.Value);
+        var value = new DerInteger(requireExplicitPolicy.Value);
         _requireExplicitPolicy =
-          new DerTaggedObject(false, 0, bytes.ToAsn1Object());
+          new DerTaggedObject(false, 0, value);
       }
 
       if (inhibitPolicyMapping.HasValue){
-        var bytes = new DerInteger(inhibitPolicyMapping.Value);
-        _inhibitPolicyMapping = new DerTaggedObject(false, 1, bytes.ToAsn1Object());
+        var value = new DerInteger(inhibitPolicyMapping.Value);
+        _inhibitPolicyMapping = new DerTaggedObject(false, 1, value);
       }
     }
 

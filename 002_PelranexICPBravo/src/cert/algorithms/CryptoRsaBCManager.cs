@@ -60,14 +60,14 @@ namespace Pelranex.ICPBravo.src.cert.algorithms
 
         public override byte[] Decrypt(byte[] toDecrypt, bool fOAEP = true)
         {
-            IAsymmetricBlockCipher cipher = fOAEP ? (IAsymmetricBlockCipher)new OaepEncoding(new RsaEngine()) : new Pkcs1Encoding(new RsaEngine());
+            IAsymmetricBlockCipher cipher = fOAEP ? new OaepEncoding(new RsaEngine()) : new Pkcs1Encoding(new RsaEngine());
             cipher.Init(false, Key);
             return cipher.ProcessBlock(toDecrypt, 0, toDecrypt.Length);
         }
 
         public override byte[] Encrypt(byte[] toEncrypt, bool fOAEP = true)
         {
-            IAsymmetricBlockCipher cipher = fOAEP ? (IAsymmetricBlockCipher)new OaepEncoding(new RsaEngine()) : new Pkcs1Encoding(new RsaEngine());
+            IAsymmetricBlockCipher cipher = fOAEP ? new OaepEncoding(new RsaEngine()) : new Pkcs1Encoding(new RsaEngine());
             cipher.Init(true, Key);
             return cipher.ProcessBlock(toEncrypt, 0, toEncrypt.Length);
         }

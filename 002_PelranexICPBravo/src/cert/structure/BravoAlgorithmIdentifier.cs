@@ -80,7 +80,7 @@ namespace Pelranex.ICPBravo.cert.structure
             }
 
             DerSequence seq = new DerSequence(v);
-            AlgorithmIdentifier = new AlgorithmIdentifier(algorithmOid.Oid, v.Count == 0 ? (Asn1Encodable)DerNull.Instance : seq);
+            AlgorithmIdentifier = new AlgorithmIdentifier(algorithmOid.Oid, v.Count == 0 ? DerNull.Instance : seq);
         }
     }
 }

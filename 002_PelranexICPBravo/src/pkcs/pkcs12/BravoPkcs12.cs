@@ -58,9 +58,8 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
         public static BravoPkcs12 GetInstance(string pkcs12B64, string passwordEncryption = null,
             byte[] publicKeyEncryption = null, BravoCertificateRepository repository = null)
         {
-            BravoValidationReport validationReport = new BravoValidationReport();
             byte[] pkcs12Bytes = Convert.FromBase64String(pkcs12B64);
-            return GetInstance(out validationReport, pkcs12Bytes, passwordEncryption, publicKeyEncryption, repository);
+            return GetInstance(out _, pkcs12Bytes, passwordEncryption, publicKeyEncryption, repository);
         }
 
         /// <summary>
@@ -89,8 +88,7 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
         /// <returns>An instance of BravoPkcs12.</returns>
         public static BravoPkcs12 GetInstance(Pfx pfx, string passwordEncryption = null, byte[] publicKeyEncryption = null, BravoCertificateRepository repository = null)
         {
-            BravoValidationReport validationReport = new BravoValidationReport();
-            return GetInstance(out validationReport, pfx.GetEncoded(), passwordEncryption, publicKeyEncryption, repository);
+            return GetInstance(out _, pfx.GetEncoded(), passwordEncryption, publicKeyEncryption, repository);
         }
 
         /// <summary>
@@ -119,8 +117,7 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
         public static BravoPkcs12 GetInstance(byte[] pkcs12Bytes, string encryptionPassword = null,
             byte[] encryptionPublicKey = null, BravoCertificateRepository repository = null)
         {
-            BravoValidationReport validationReport = new BravoValidationReport();
-            return GetInstance(out validationReport, pkcs12Bytes, encryptionPassword, encryptionPublicKey, repository);
+            return GetInstance(out _, pkcs12Bytes, encryptionPassword, encryptionPublicKey, repository);
         }
 
         /// <summary>
@@ -162,8 +159,7 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
                 }
 
                 // Check encryption or get certificate. This method get certificate chain repository if it exist.
-                BravoValidationReport getCertificateValidationReport = new BravoValidationReport();
-                pkcs12Item.GetCertificateWithPrivateKey(out getCertificateValidationReport, encryptionPassword, encryptionPublicKey, repository);
+                pkcs12Item.GetCertificateWithPrivateKey(out BravoValidationReport getCertificateValidationReport, encryptionPassword, encryptionPublicKey, repository);
                 validationReport.MergeWith(getCertificateValidationReport);
             }
             catch (Exception)
@@ -210,8 +206,7 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
         public BravoCertificate GetCertificate(string encryptionPassword = null, byte[] encryptionPublicKey = null
             , BravoCertificateRepository repository = null) 
         {
-            BravoValidationReport validationReport = new BravoValidationReport();
-            return GetCertificate(out validationReport, encryptionPassword, encryptionPublicKey, repository);
+            return GetCertificate(out _, encryptionPassword, encryptionPublicKey, repository);
         }
 
         /// <summary>
@@ -270,8 +265,7 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
         /// <returns>An AsymmetricKeyParameter object.</returns>
         public AsymmetricKeyParameter GetPrivateKey(string encryptionPassword = null, byte[] encryptionPublicKey = null)
         {
-            BravoValidationReport validationReport = new BravoValidationReport();
-            return GetPrivateKey(out validationReport, encryptionPassword, encryptionPublicKey);
+            return GetPrivateKey(out _, encryptionPassword, encryptionPublicKey);
         }
 
         /// <summary>
@@ -316,8 +310,7 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
         /// <returns>A BravoCertificate instance with Private Key.</returns>
         public BravoCertificate GetCertificateWithPrivateKey(string encryptionPassword = null, byte[] encryptionPublicKey = null, BravoCertificateRepository repository = null)
         {
-            BravoValidationReport validationReport = new BravoValidationReport();
-            return GetCertificateWithPrivateKey(out validationReport, encryptionPassword, encryptionPublicKey, repository);
+            return GetCertificateWithPrivateKey(out _, encryptionPassword, encryptionPublicKey, repository);
         }
 
         /// <summary>
@@ -337,14 +330,12 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
             }
             if (_certificate == null)
             {
-                BravoValidationReport validationCertificateReport = new BravoValidationReport();
-                _certificate = GetCertificate(out validationCertificateReport, encryptionPassword, encryptionPublicKey, repository);
+                _certificate = GetCertificate(out BravoValidationReport validationCertificateReport, encryptionPassword, encryptionPublicKey, repository);
                 validationReport.MergeWith(validationCertificateReport);
             }
             if (_certificate != null && !_certificate.HasPrivateKey)
             {
-                BravoValidationReport validationKeyReport = new BravoValidationReport();
-                AsymmetricKeyParameter privateKey = GetPrivateKey(out validationKeyReport, encryptionPassword, encryptionPublicKey);
+                AsymmetricKeyParameter privateKey = GetPrivateKey(out BravoValidationReport validationKeyReport, encryptionPassword, encryptionPublicKey);
                 validationReport.MergeWith(validationKeyReport);
                 if (validationReport.IsValid){
                     _certificate.ImportPrivateKey(privateKey);

@@ -169,7 +169,7 @@ namespace Pelranex.ICPBravo.country.br.icpbrasil.policies.cades
         /// </summary>
         /// <param name="content">Conteúdo a ser assinado, usado para gerar o atributo <code>message-digest</code></param>
         /// <param name="algorithm">Algoritmo de hash, usado para gerar o atributo <code>message-digest</code></param>
-        /// <param name="certificate">Certificado digita, usado para gerar o atributo <code>signing-certificate</code></param>
+        /// <param name="certificate">Certificado digital, usado para gerar o atributo <code>signing-certificate</code></param>
         public override byte[] GenSignedAttributes(byte[] content, DigestManager algorithm, BravoCertificate certificate)
         {
             switch (Purpose)

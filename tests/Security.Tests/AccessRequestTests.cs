@@ -32,6 +32,9 @@ namespace Security.Tests
         [InlineData(@"{""requestId"":""7"",""internalId"":""8"",""command"":""certificates"",""domain"":""localhost"",""license"":""***"",""content"":""{}""}", "Falha na licença enviada! A licença não está em formato base 64.")]
         [InlineData(@"{""requestId"":""7"",""internalId"":""8"",""command"":""authorize"",""domain"":""localhost"",""content"":""{}""}", "Comando não existente.")]
         [InlineData(@"{""requestId"":""7"",""internalId"":""8"",""command"":""certificate"",""domain"":""localhost"",""content"":""{}""}", "Parâmetro não permitido. - Thumbprint")]
+        [InlineData(@"{""requestId"":""7"",""internalId"":""8"",""command"":""encrypt"",""domain"":""localhost"",""content"":""{\""thumbprint\"":\""AA\""}""}", "Parâmetro não permitido. - ToEncrypt")]
+        [InlineData(@"{""command"":""certificate"",""content"":{}}", "Requisição")]
+        [InlineData("não é JSON", "Requisição")]
         public void MalformedRequestsGetTheErrorReply(string json, string message)
         {
             Assert.Contains(message, Request(json).statusMessage);

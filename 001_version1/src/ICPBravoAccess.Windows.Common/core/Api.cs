@@ -318,6 +318,7 @@ namespace ICPBravoAccess.Windows.Common.core
 
       string version = null;
       var versionKey = key.GetValue("Version");
+      key.Dispose();
       if (versionKey == null)
       {
         logger.Error("Erro ao recuperar versão.");

@@ -64,10 +64,18 @@ namespace ICPBravoAccess.Windows.Common.core
             }
             catch (Exception)
             {
-                JToken token = JToken.Parse(input);
+                JObject token;
+                try
+                {
+                    token = JObject.Parse(input);
+                }
+                catch (JsonReaderException)
+                {
+                    token = new JObject();
+                }
                 response = new ResponseModel(
-                    token["requestId"].ToString(),
-                    token["internalId"].ToString(),
+                    token["requestId"]?.ToString(),
+                    token["internalId"]?.ToString(),
                     null,
                     ResponseCode.Error,
                     Message.GetString("InvalidRequest")

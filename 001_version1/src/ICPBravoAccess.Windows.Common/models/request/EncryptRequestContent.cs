@@ -35,7 +35,7 @@ namespace ICPBravoAccess.Windows.Common.models.request
       if (string.IsNullOrEmpty(toEncrypt))
       {
         BravoValidationItem item = new BravoValidationItem();
-        item.Message = "EncryptedData";
+        item.Message = "ToEncrypt";
         report.AddError(item);
       }
 

@@ -61,12 +61,14 @@ namespace Security.Tests
         {
             var pj = new PessoaJuridica();
             var names = Chain.Names("contato@empresa.com.br", ("2.16.76.1.3.2", pj.EncodePjReponsavelNome("Beltrano da Silva")),
-                ("2.16.76.1.3.3", pj.EncodePjCnpj("12.345.678/0001-95")), ("2.16.76.1.3.4", Chain.PessoaFisica("98765432100")));
+                ("2.16.76.1.3.3", pj.EncodePjCnpj("12.345.678/0001-95")), ("2.16.76.1.3.4", Chain.PessoaFisica("98765432100")), ("2.16.76.1.3.7", new PessoaFisica().EncodePfCei("123456789012")));
             var certificate = Br(Chain.EndEntity("CN=EMPRESA TESTE LTDA:12345678000195, OU=Pessoa Juridica A3, O=ICP-Brasil, C=BR", "2.16.76.1.2.3.1", names: names));
             Assert.True(certificate.IsCNPJ);
             Assert.Equal("12345678000195", certificate.CNPJ);
             Assert.Equal("98765432100", certificate.CPF);
             Assert.Equal("Beltrano da Silva", certificate.GetResponsavelName());
+            Assert.Equal("123456789012", certificate.BrExtensionManager.PessoaJuridica.Cei);
+            Assert.Null(certificate.BrExtensionManager.PessoaFisica.Cei);
             Assert.Equal("EMPRESA TESTE LTDA", certificate.SubjectName);
             Assert.Equal("contato@empresa.com.br", certificate.Email);
             Assert.Equal(BrCertificateTypeEnum.A3, certificate.CertificateType);

@@ -429,9 +429,18 @@ namespace Security.Tests
             var data = new BravoSignedData();
             data.SetContent(Content);
 
-            data.GenSignaturePackage();
-
+            Assert.Null(data.GenSignaturePackage());
             Assert.Contains(data.ValidationReport.Errors, e => e.Message == "Signer not found" && e.Operation == Operation.ObjectNotFound);
+
+            // a falha anterior não fica no relatório da geração seguinte
+            data.AddSigner(Signer, AdRBPolicy.GetProperVersion(Signer));
+            Assert.NotNull(data.GenSignaturePackage());
+            Assert.True(data.ValidationReport.IsValid, data.ValidationReport.ErroSimpleReports());
+
+            Assert.Null(new BravoSignerInfo(Signer, null).GenSignerInfo(Content, out BravoValidationReport report));
+            Assert.Equal("Policy not found", report.Errors.Single().Message);
+            Assert.Null(new BravoSignerInfo(null, new CadesBES()).GenSignerInfo(Content, out report));
+            Assert.Equal("Signer not found", report.Errors.Single().Message);
         }
 
         [Fact]
@@ -446,7 +455,8 @@ namespace Security.Tests
             byte[] package = data.GenSignaturePackage();
 
             Assert.Contains(data.ValidationReport.Errors, e => e.Operation == Operation.PrivateKeyNotFound);
-            Assert.Null(Org.BouncyCastle.Asn1.Cms.ContentInfo.GetInstance(Asn1Object.FromByteArray(package)).Content);
+            Assert.DoesNotContain(data.ValidationReport.Errors, e => e.Operation == Operation.InvalidSignature);
+            Assert.Null(package);
         }
     }
 }

@@ -123,7 +123,9 @@ namespace Security.Tests
                 Assert.Contains(expected, text);
             }
             string root = TestSupport.PemCertificate(Chain.Root);
-            Assert.Contains("Certificate Sign, CRL Sign", TestSupport.Run("openssl", "x509 -noout -text -in " + root));
+            string rootText = TestSupport.Run("openssl", "x509 -noout -text -in " + root);
+            Assert.Contains("Certificate Sign, CRL Sign", rootText);
+            Assert.Contains("X509v3 Basic Constraints: critical", rootText);
             Assert.Contains("OK", TestSupport.Run("openssl", "verify -CAfile " + root + " -untrusted " + TestSupport.PemCertificate(Chain.Inter)
                 + " " + TestSupport.PemCertificate(endEntity)));
 
@@ -239,6 +241,7 @@ namespace Security.Tests
             var policy = extensions.GetCertificatePolicies().PolicyInformation;
             Assert.Equal("2.16.76.1.2.1.5", policy.BravoPolicyIdentifier);
             Assert.Equal("http://127.0.0.1/dpc.pdf", ((DerIA5String)policy.PolicyQualifier.Qualifier).GetString());
+            Assert.Null(BravoPolicyInformation.GetInstance(new PolicyInformation(new DerObjectIdentifier("2.16.76.1.2.1.5"))).PolicyQualifier);
             var eku = extensions.GetExtKeyUsage();
             Assert.True(eku.HasClientAuthUsage && eku.HasEmailProtectionUsage);
             Assert.False(eku.HasServerAuthUsage || eku.HasCodeSigningUsage || eku.HasTimeStampingUsage || eku.HasOcspSigningUsage);
@@ -303,6 +306,18 @@ namespace Security.Tests
             generator.AddExtension(X509Extensions.BasicConstraints, true, new BasicConstraints(true));
             var fakeRoot = new BravoCertificate(generator.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory("SHA256WITHRSA", otherKeys.Private)).GetEncoded());
             Assert.Equal(Operation.RootNotTrusted, fakeRoot.Validate(DateTimeOffset.Now, null, false, Chain.Trusted(Chain.Root)).Errors.Single().Operation);
+
+            // certificado v1, sem extensões
+            var v1 = new X509V1CertificateGenerator();
+            v1.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.Two);
+            v1.SetIssuerDN(new X509Name("CN=Raiz Teste, O=ICP-Brasil, C=BR"));
+            v1.SetSubjectDN(new X509Name("CN=Versao Um, O=ICP-Brasil, C=BR"));
+            v1.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+            v1.SetNotAfter(DateTime.UtcNow.AddDays(1));
+            v1.SetPublicKey(otherKeys.Public);
+            var version1 = new BravoCertificate(v1.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory("SHA256WITHRSA", Chain.RootKeys.Private)).GetEncoded(), Chain.Trusted(Chain.Root));
+            Assert.Null(version1.AuthorityKeyIdentifierString);
+            Assert.Contains(version1.Validate(DateTimeOffset.Now, null, false, Chain.Trusted(Chain.Root)).Errors, e => e.Operation == Operation.IssuerNotFound);
 
             var forged = TestSupport.Issue("CN=Falso, O=ICP-Brasil, C=BR", Chain.EndKeys, Chain.Inter, otherKeys.Private);
             var forgedReport = forged.Validate(DateTimeOffset.Now, null, false, Chain.Trusted(Chain.Root, Chain.Inter));

@@ -261,6 +261,10 @@ namespace Security.Tests
                 // sem pontos de distribuição, ou com a CRL fora do ar: lista vazia
                 Assert.Empty(EndEntity("Sem Pontos").CrlChain());
                 Assert.Empty(EndEntity("Fora do Ar", LoopbackServer.ClosedUrl("ac.crl")).CrlChain());
+                // ponto só com nome de diretório, ou só com o emissor da CRL: sem URL
+                var directory = new GeneralNames(new GeneralName(new X509Name("CN=AC Teste CRL, O=ICP-Brasil, C=BR")));
+                Assert.Null(BravoDistributionPoint.GetInstance(new DistributionPoint(new DistributionPointName(directory), null, null)).DistributionPointString());
+                Assert.Null(BravoDistributionPoint.GetInstance(new DistributionPoint(null, null, directory)).DistributionPointString());
             }
         }
 
@@ -281,8 +285,16 @@ namespace Security.Tests
                 Assert.Empty(report.Warnings);
                 Assert.Equal(Operation.Revoked, revoked.Validate(Now, null, true, trusted).Errors.Single().Operation);
                 Assert.True(good.Validate(Now, null, true, trusted).IsValid);
-                // sem verificar a CRL
+                // sem verificar a CRL, nem a do emissor
                 Assert.True(revoked.Validate(Now, null, false, trusted).IsValid);
+                var interNames = new BravoGeneralNames();
+                interNames.GenerateUniformResourceIdentifier(server.Url("raiz.crl"));
+                var inter = TestSupport.Issue("CN=AC Intermediaria CRL, O=ICP-Brasil, C=BR", OtherKeys, Ca, CaKeys.Private, isCa: true, keyUsage: KeyUsage.KeyCertSign | KeyUsage.CrlSign,
+                    extra: generator => generator.AddCRLDistributionPoints(new List<BravoDistributionPoint> { new BravoDistributionPoint(new BravoDistributionPointName(interNames)) }));
+                trusted.AddCertificate(inter);
+                var offline = TestSupport.Issue("CN=Sem CRL, O=ICP-Brasil, C=BR", EndEntityKeys, inter, OtherKeys.Private).Validate(Now, null, false, trusted);
+                Assert.True(offline.IsValid, offline.ErroSimpleReports());
+                Assert.Empty(offline.Warnings);
             }
 
             foreach (var unreachable in new[] { EndEntity("Sem Resposta", LoopbackServer.ClosedUrl("ac.crl")), EndEntity("Sem Pontos") })

@@ -180,6 +180,8 @@ namespace Security.Tests
             var sha1 = new BravoAlgorithmIdentifier(BravoOidBase.Sha1);
             Assert.Equal(DerNull.Instance, sha1.AlgorithmIdentifier.Parameters);
             Assert.Equal(sha1.AlgorithmIdentifier, BravoAlgorithmIdentifier.GetInstance((Asn1Sequence)Asn1Object.FromByteArray(sha1.AlgorithmIdentifier.GetEncoded())).AlgorithmIdentifier);
+            // parâmetros que não são sal e iterações (a curva de uma chave EC)
+            Assert.Null(BravoAlgorithmIdentifier.GetInstance(new AlgorithmIdentifier(Org.BouncyCastle.Asn1.X9.X9ObjectIdentifiers.IdECPublicKey, Org.BouncyCastle.Asn1.Sec.SecObjectIdentifiers.SecP256r1)).Salt);
         }
 
         // Job 2: o PFX da biblioteca (bytes, com a cadeia) e o do openssl (base64).
@@ -266,6 +268,7 @@ namespace Security.Tests
 
             BravoPkcs12.GetInstance(out report, changed.Encoded, Password);
             AssertInvalidPassword(report);
+            Assert.Null(BravoPkcs12.GetInstance(_f.LibraryPfx).ChangePassword("nova", "errada"));
         }
     }
 }

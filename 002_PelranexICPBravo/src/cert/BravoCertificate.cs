@@ -246,6 +246,10 @@ namespace Pelranex.ICPBravo.cert
         {
             get
             {
+                if (AuthorityKeyIdentifier == null)
+                {
+                    return null;
+                }
                 return BitConverter.ToString(AuthorityKeyIdentifier).Replace("-", string.Empty);
             }
         }
@@ -420,7 +424,7 @@ namespace Pelranex.ICPBravo.cert
 
         public Boolean IsCa()
         {
-            return ExtensionManager.GetBasicConstraints() != null && ExtensionManager.GetBasicConstraints().IsCa;
+            return ExtensionManager != null && ExtensionManager.GetBasicConstraints() != null && ExtensionManager.GetBasicConstraints().IsCa;
         }
 
         public virtual SubjectPublicKeyInfo PublicKeyInfo()
@@ -835,7 +839,7 @@ namespace Pelranex.ICPBravo.cert
             }
             else if (IssuerCertificate != null)
             {
-                var result = IssuerCertificate.Validate(dateToValidate, crlChain, true, trustedChains);
+                var result = IssuerCertificate.Validate(dateToValidate, crlChain, verifyCRL, trustedChains);
                 validateReport.MergeWith(result);
             }
             else

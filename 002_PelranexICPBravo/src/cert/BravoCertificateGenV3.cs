@@ -270,7 +270,7 @@ namespace Pelranex.ICPBravo.cert
          */
         public void AddBasicConstraints(BravoBasicConstraints basicConstraints)
         {
-            AddExtension(BravoOidBase.BasicConstraints.Oid, false, basicConstraints.EncodedExtension);
+            AddExtension(BravoOidBase.BasicConstraints.Oid, basicConstraints.IsCa, basicConstraints.EncodedExtension);
         }
 
         /**

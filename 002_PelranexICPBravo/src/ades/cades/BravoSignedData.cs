@@ -194,12 +194,18 @@ namespace Pelranex.ICPBravo.src.ades.cades
 
         public byte[] GenSignaturePackage()
         {
-            var ci = new ContentInfo(BravoOidBase.CmsSignedData.Oid, genSignedData());
+            SignedData signedData = genSignedData();
+            if (signedData == null)
+            {
+                return null;
+            }
+            var ci = new ContentInfo(BravoOidBase.CmsSignedData.Oid, signedData);
             return ci.GetEncoded();
         }
 
         private SignedData genSignedData()
         {
+            ValidationReport = new BravoValidationReport();
             if (_signerInfos.Count == 0)
             {
                 ValidationReport.AddError(new BravoValidationItem(ReportType.Certificate, Operation.ObjectNotFound, "Signer not found"));

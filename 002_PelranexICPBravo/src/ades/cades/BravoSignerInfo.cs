@@ -145,8 +145,12 @@ namespace Pelranex.ICPBravo.ades.cades
 
         private byte[] Sign(byte[] content, BravoValidationReport validationReport)
         {
-            this.Policy.Certificate = this.Signer;
-            byte[] signedAttributes = this.Policy.GenSignedAttributes(content, new DigestManager(SelectDigestAlgorithm()), this.Signer);
+            byte[] signedAttributes = null;
+            if (this.Signer != null && this.Policy != null)
+            {
+                this.Policy.Certificate = this.Signer;
+                signedAttributes = this.Policy.GenSignedAttributes(content, new DigestManager(SelectDigestAlgorithm()), this.Signer);
+            }
 
             if (this.Signature==null)
             {
@@ -158,7 +162,7 @@ namespace Pelranex.ICPBravo.ades.cades
                 {
                     validationReport.AddError(new BravoValidationItem(ReportType.Policy, Operation.ObjectNotFound, "Policy not found"));
                 }
-                if (!this.Signer.HasPrivateKey)
+                if (this.Signer != null && !this.Signer.HasPrivateKey)
                 {
                     validationReport.AddError(new BravoValidationItem(ReportType.Certificate, Operation.PrivateKeyNotFound, "PrivateKey not found"));
                 }
@@ -169,7 +173,7 @@ namespace Pelranex.ICPBravo.ades.cades
                 }
             }
 
-            if (!this.Signer.Crypto.Verify(signedAttributes, this.Signature, null).IsValid)
+            if (this.Signature != null && !this.Signer.Crypto.Verify(signedAttributes, this.Signature, null).IsValid)
             {
                 validationReport.AddError(new BravoValidationItem(ReportType.Signature, Operation.InvalidSignature, "Assinatura não correspondente."));
             }

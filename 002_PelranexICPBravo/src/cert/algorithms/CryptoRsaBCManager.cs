@@ -115,7 +115,7 @@ namespace Pelranex.ICPBravo.src.cert.algorithms
             }
 
             string signatureAlgorithmName = SignAlgorithm != null ?
-                SignatureAlgorithmParser(SignAlgorithm).Info : SignatureAlgorithm.Info;
+                SignatureAlgorithmParser(SignAlgorithm).Info : SignatureAlgorithm?.Info;
 
             if (signatureAlgorithmName == null)
             {

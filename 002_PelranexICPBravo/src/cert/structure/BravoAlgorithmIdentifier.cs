@@ -44,10 +44,8 @@ namespace Pelranex.ICPBravo.cert.structure
             bravoAlgorithmIdentifier.AlgorithmIdentifier = alg;
             bravoAlgorithmIdentifier.Algorithm = BravoOidBase.GetBravoOid(alg.ObjectID.Id);
 
-            if ((alg.Parameters != null) && !(alg.Parameters is Asn1Null))
+            if (alg.Parameters is Asn1Sequence parameters && parameters.Count == 2 && parameters[0] is Asn1OctetString)
             {
-                Asn1Sequence parameters = (Asn1Sequence)alg.Parameters;
-
                 bravoAlgorithmIdentifier.Salt = ((Asn1OctetString)parameters[0]).GetOctets();
                 bravoAlgorithmIdentifier.IterationCount = ((DerInteger)parameters[1]).Value.IntValue;
             }

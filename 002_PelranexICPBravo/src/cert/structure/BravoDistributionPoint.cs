@@ -27,12 +27,12 @@ namespace Pelranex.ICPBravo.cert.structure
         /// <returns></returns>
         public string DistributionPointString()
         {
-            switch (DistributionPointName.PointType)
+            switch (DistributionPointName?.PointType)
             {
                 case Org.BouncyCastle.Asn1.X509.DistributionPointName.FullName:
                     DerIA5String uri =
                         (from a in DistributionPointName.FullName.GetUniformResourceIdentifiers()
-                            select a).First();
+                            select a).FirstOrDefault();
                     if (uri != null)
                     {
                         return uri.GetString();

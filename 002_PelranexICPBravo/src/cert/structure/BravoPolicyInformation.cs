@@ -29,7 +29,7 @@ namespace Pelranex.ICPBravo.cert.structure
 
         public BravoPolicyQualifierInfo PolicyQualifier
         {
-            get { return PolicyQualifiers.First(); }
+            get { return PolicyQualifiers.FirstOrDefault(); }
         }
 
         public static BravoPolicyInformation GetInstance(object policyInformation)

@@ -31,7 +31,7 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
         {
             get
             {
-                return _encryptedContentInfo.EncryptedContent.GetOctets();
+                return _encryptedContentInfo?.EncryptedContent.GetOctets();
             }
         }
 

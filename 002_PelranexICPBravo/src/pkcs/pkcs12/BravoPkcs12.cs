@@ -178,7 +178,10 @@ namespace Pelranex.ICPBravo.pkcs.pkcs12
         /// <returns></returns>
         public BravoPkcs12 ChangePassword(string newEncryptionPassword, string encryptionPassword = null)
         {
-            GetCertificateWithPrivateKey(encryptionPassword);
+            if (GetCertificateWithPrivateKey(encryptionPassword) == null || !_certificate.HasPrivateKey)
+            {
+                return null;
+            }
             BravoPkcs12Generator bravoPkcs12Generator = BravoPkcs12Generator.GetInstance(_integrityMode, null, null);
 
             // Set Password

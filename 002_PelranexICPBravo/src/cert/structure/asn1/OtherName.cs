@@ -110,7 +110,7 @@ namespace Pelranex.ICPBravo.cert.structure.asn1
                 throw new ArgumentNullException("value");
             }
 
-            _value = new DerTaggedObject(0, value);
+            _value = value.ToAsn1Object();
         }
 
         public override Asn1Object ToAsn1Object()

@@ -64,7 +64,7 @@ namespace Pelranex.ICPBravo.country.br.icpbrasil
                         break;
 
                     case "2.16.76.1.3.7":
-                        PessoaFisica.DecodePfCei(value);
+                        PessoaJuridica.DecodePjCei(value);
                         break;
 
                     case "2.16.76.1.3.8":

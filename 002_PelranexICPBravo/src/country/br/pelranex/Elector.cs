@@ -23,7 +23,7 @@ namespace Pelranex.ICPBravo.country.br.pelranex
         public Elector(Asn1Sequence seq)
         {
             if (seq.Count > 1)
-                throw new ArgumentNullException("seq");
+                throw new ArgumentException("Bad sequence size: " + seq.Count, "seq");
 
             // Definição da sequencia
             var enumerator = seq.GetEnumerator();

@@ -10,6 +10,7 @@ namespace Pelranex.ICPBravo.country.br.icpbrasil.otherNames
 
         public String Cnpj { get; private set; }
         public String ResponsavelNome { get; private set; }
+        public String Cei { get; private set; }
 
         public void DecodePjCnpj (String value)
         {
@@ -23,6 +24,11 @@ namespace Pelranex.ICPBravo.country.br.icpbrasil.otherNames
                 throw new Exception("Wrong Cnpj lenght");
 
             return new DerOctetString(Encoding.UTF8.GetBytes(cnpj));
+        }
+
+        public void DecodePjCei(String value)
+        {
+            this.Cei = value;
         }
 
         public void DecodePjResponsavelNome(String responsavelName)

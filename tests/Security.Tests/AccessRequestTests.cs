@@ -35,6 +35,7 @@ namespace Security.Tests
         [InlineData(@"{""requestId"":""7"",""internalId"":""8"",""command"":""encrypt"",""domain"":""localhost"",""content"":""{\""thumbprint\"":\""AA\""}""}", "Parâmetro não permitido. - ToEncrypt")]
         [InlineData(@"{""command"":""certificate"",""content"":{}}", "Requisição")]
         [InlineData("não é JSON", "Requisição")]
+        [InlineData("", "Requisição")]
         public void MalformedRequestsGetTheErrorReply(string json, string message)
         {
             Assert.Contains(message, Request(json).statusMessage);

@@ -60,7 +60,7 @@ namespace ICPBravoAccess.Windows.Common.core
             ResponseModel response = null;
             try
             {
-                request = JsonConvert.DeserializeObject<RequestModel>(input);
+                request = JsonConvert.DeserializeObject<RequestModel>(input) ?? throw new JsonSerializationException("Requisição vazia.");
             }
             catch (Exception)
             {

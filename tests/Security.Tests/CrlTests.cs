@@ -125,14 +125,19 @@ namespace Security.Tests
             {
                 if (distributionPoints.Length > 0)
                 {
-                    generator.AddCRLDistributionPoints(distributionPoints.Select(url =>
-                    {
-                        var names = new BravoGeneralNames();
-                        names.GenerateUniformResourceIdentifier(url);
-                        return new BravoDistributionPoint(new BravoDistributionPointName(names));
-                    }).ToList());
+                    generator.AddCRLDistributionPoints(DistributionPoints(distributionPoints));
                 }
             });
+        }
+
+        private static List<BravoDistributionPoint> DistributionPoints(params string[] urls)
+        {
+            return urls.Select(url =>
+            {
+                var names = new BravoGeneralNames();
+                names.GenerateUniformResourceIdentifier(url);
+                return new BravoDistributionPoint(new BravoDistributionPointName(names));
+            }).ToList();
         }
 
         /// <summary>
@@ -287,10 +292,8 @@ namespace Security.Tests
                 Assert.True(good.Validate(Now, null, true, trusted).IsValid);
                 // sem verificar a CRL, nem a do emissor
                 Assert.True(revoked.Validate(Now, null, false, trusted).IsValid);
-                var interNames = new BravoGeneralNames();
-                interNames.GenerateUniformResourceIdentifier(server.Url("raiz.crl"));
                 var inter = TestSupport.Issue("CN=AC Intermediaria CRL, O=ICP-Brasil, C=BR", OtherKeys, Ca, CaKeys.Private, isCa: true, keyUsage: KeyUsage.KeyCertSign | KeyUsage.CrlSign,
-                    extra: generator => generator.AddCRLDistributionPoints(new List<BravoDistributionPoint> { new BravoDistributionPoint(new BravoDistributionPointName(interNames)) }));
+                    extra: generator => generator.AddCRLDistributionPoints(DistributionPoints(server.Url("raiz.crl"))));
                 trusted.AddCertificate(inter);
                 var offline = TestSupport.Issue("CN=Sem CRL, O=ICP-Brasil, C=BR", EndEntityKeys, inter, OtherKeys.Private).Validate(Now, null, false, trusted);
                 Assert.True(offline.IsValid, offline.ErroSimpleReports());
